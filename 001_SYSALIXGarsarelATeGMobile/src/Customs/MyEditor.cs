@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace SYSALIX.Garsarel.ATeG.Mobile.Customs
+{
+    /// <summary>
+    /// Empty subclass, a distinct type that renderers or styles can target.
+    /// </summary>
+    public class MyEditor : Editor
+    {
+        public MyEditor()
+        {
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Provider;
+using SYSALIX.Garsarel.ATeG.Mobile.Database.Interfaces;
+using System;
+
+namespace SYSALIX.Garsarel.ATeG.Mobile.Droid.Banco
+{
+    public class SaveToGallery : ISaveToGallery
+    {
+        /// <summary>
+        /// Salva uma imagem na galeria do dispositivo
+        /// </summary>
+        /// <param name="fileName"></param>
+        public void Save(string fileName)
+        {
+            // API 29 is the level where MediaStore RelativePath and IsPending exist; on older
+            // versions nothing happens.
+            if ((int)Build.VERSION.SdkInt >= 29)
+            {
+                var values = new ContentValues();
+                values.Put(MediaStore.IMediaColumns.DisplayName, fileName);
+                values.Put(MediaStore.MediaColumns.MimeType, "image/png");
+                // There is no separator, so the value is the Pictures folder name with ATEG joined
+                // straight onto it.
+                values.Put(MediaStore.IMediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + "ATEG");
+                // IsPending 1 hides the entry from other apps until it is later set back to 0.
+                values.Put(MediaStore.IMediaColumns.IsPending, 1);
+            }
+        }
+    }
+}
