@@ -10,7 +10,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
         {
             get
             {
-                return $"http://ateg.example";
+                return Environment.GetEnvironmentVariable("ATEG_BASE_ADDRESS") ?? $"http://ateg.example";
             }
         }
 

@@ -9,8 +9,8 @@ using System.Threading.Tasks;
 namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 {
     /// <summary>
-    /// Visit storage in the user database; the technician's ROWID is read from the system database
-    /// and photo sync state is reset through GaleriaService.
+    /// Visit storage in the user database; the technician's ROWID is read from the user database
+    /// (saved at login) and photo sync state is reset through GaleriaService.
     /// </summary>
     public class VisitaService
     {
@@ -42,7 +42,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             // Visits created on the device get FLG_ORIGEM 1.
             item.FLG_ORIGEM = 1;
 
-            var infoPerfil = databaseSistema.GetItem("ROWID");
+            var infoPerfil = new SistemaService().GetItem("ROWID");
             // Guid.Parse throws if the stored profile value is not a GUID; a missing value leaves
             // COD_TECNICO as supplied.
             if (infoPerfil?.VALOR != null)

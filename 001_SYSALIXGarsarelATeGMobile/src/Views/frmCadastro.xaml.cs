@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using SYSALIX.Garsarel.ATeG.Mobile.Api;
-using SYSALIX.Garsarel.ATeG.Mobile.Api.Model;
 using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -157,7 +156,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
 
                         var user = new USUARIO();
                         user.DSC_USUARIO = login;
-                        user.DSC_SENHA = txtSenha.Text;
+                        user.DSC_SENHA = password;
                         user.DSC_NOME = auth.Data.Nome;
                         user.DSC_TOKEN = auth.Data.Token;
                         user.DSC_LOGIN = auth.Data.Login;

@@ -191,13 +191,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                                 }
                                 _dialog.Title = "Salvando informações...";
                                 global.UsuarioLogado = login;
-                                USUARIO user = new USUARIO { DSC_USUARIO = login, DSC_NOME = rr.Data.Nome, DSC_SENHA = txtSenha.Text, DSC_TOKEN = rr.Data.Token, DSC_LOGIN = rr.Data.Login, COD_USUARIO = rr.Data.Cod_Usuario, NUM_CPF = rr.Data.Cpf, DSC_EMAIL = rr.Data.Email, SIGLA_UF = rr.Data.UF_Regional?.FirstOrDefault(), TECNICO = isTecnico };
+                                USUARIO user = new USUARIO { DSC_USUARIO = login, DSC_NOME = rr.Data.Nome, DSC_SENHA = password, DSC_TOKEN = rr.Data.Token, DSC_LOGIN = rr.Data.Login, COD_USUARIO = rr.Data.Cod_Usuario, NUM_CPF = rr.Data.Cpf, DSC_EMAIL = rr.Data.Email, SIGLA_UF = rr.Data.UF_Regional?.FirstOrDefault(), TECNICO = isTecnico };
                                 if (rr.Data.RowId != null)
                                 {
-                                    user.ROWID = (int)rr.Data.RowId;
+                                    user.ROWID = (Guid)rr.Data.RowId;
                                 }
-                                saveDataLogin(user);
                                 App.DatabaseSistema.SetUsuario(user);
+                                saveDataLogin(user);
                             }
                         }
                     }

@@ -113,13 +113,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database.Sistema
         #region Usuario
 
         /// <summary>
-        /// The input is upper-cased and then compared as is. Stored DSC_USUARIO values must be
-        /// upper case to match, and chave must not be null.
+        /// Compared without case, so a login stored in lower case (an e-mail) is found too; chave
+        /// must not be null.
         /// </summary>
         public USUARIO GetUsuario(string chave)
         {
             return _conexao.Table<USUARIO>()
-                .Where(a => a.DSC_USUARIO == chave.ToUpper())
+                .Where(a => a.DSC_USUARIO.ToUpper() == chave.ToUpper())
                 .FirstOrDefault();
         }
 

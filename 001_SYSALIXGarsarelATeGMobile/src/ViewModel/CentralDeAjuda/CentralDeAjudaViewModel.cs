@@ -1,6 +1,5 @@
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
-using SYSALIX.Garsarel.ATeG.Mobile.Resources.Strings;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
 using System;
 using System.Collections.ObjectModel;

@@ -109,7 +109,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
         public VISITA verificaVisitaRetorno(VISITA visita)
         {
-            return serVisita.verificaVisitaRetorno(visita);
+            return serVisita.verificaVisitaRetorno(visita, false);
         }
         #endregion
 

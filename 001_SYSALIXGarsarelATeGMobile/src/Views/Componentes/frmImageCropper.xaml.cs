@@ -1,13 +1,10 @@
 using SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes;
-using SYSALIX.Garsarel.ATeG.Mobile.ViewModels;
 using System;
 using Syncfusion.SfImageEditor.XForms;
-using Syncfusion.Licensing;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
-using SYSALIX.Garsarel.ATeG.Mobile.ViewModels.Response;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
 {

@@ -13,7 +13,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
     {
         public event EventHandler<string> BarcodeReaded;
 
-        public frmQRCodeReader(int _tipo, string _nomePropriedade, string _referencia)
+        public frmQRCodeReader(int _tipo, string _nomePropriedade = null, string _referencia = null)
         {
             InitializeComponent();
 

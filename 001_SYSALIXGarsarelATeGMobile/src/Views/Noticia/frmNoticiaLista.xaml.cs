@@ -4,12 +4,10 @@ using System;
 
 using SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Noticia;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
-using Syncfusion.Core.XForms;
 using Acr.UserDialogs;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.Licensing;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Noticia
 {

@@ -1,6 +1,4 @@
 using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
-using SYSALIX.Garsarel.ATeG.Mobile.ViewModels.Login;
-using SYSALIX.Garsarel.ATeG.Mobile.ViewModels.Visita;
 using Plugin.Media;
 using Syncfusion.SfImageEditor.XForms;
 using System;
@@ -10,9 +8,25 @@ using Xamarin.Forms.Xaml;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class frmVisita : ContentPage
     {
+        #region ... Controles e cores ...
+        private Button btnVoltar, btnEditar;
+        private Label lblNomePropriedade, lblNomeProprietario, lblNomeAtividade, lblData, lblAvisos;
+        private Grid grdAvisos;
+        private StackLayout stkAvisos;
+        private Frame pnlCheckin, pnlGaleria, pnlCheckout, pnlMaps, pnlRecomendacoes, pnlNovamente;
+        private TapGestureRecognizer btnChekin, btnGaleria, btnChekout, btnMaps, btnRecomendacoes, btnSincNovamente;
+        private Image imgCheckin, imgGaleria, imgCheckout, imgMaps, imgRecomendacoes, imgSincNovamente;
+        private Label lblCheckin, lblDatCheckin, lblGaleria, lblGaleria2, lblCheckout, lblDatCheckout, lblMaps,
+            lblRecomendacoes, lblRecomendacoes2, lblSincNovamente, lblSincNovamente2;
+
+        static Color _enabledPainelColor = Color.FromHex("#4DB7AD");
+        static Color _disabledPainelColor = Color.FromHex("#CACCD0");
+        static Color _enabledLabelColor = Color.FromHex("#007B6F");
+        static Color _disabledLabelColor = Color.FromHex("#808080");
+        #endregion
+
         /// <summary>
         /// Builds the whole page in code. Every named field is assigned here, so the event handlers
         /// wired below can only use them after this method has run.

@@ -10,8 +10,6 @@ using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
 using SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita;
 using SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria;
-using SYSALIX.Garsarel.ATeG.Mobile.Views.Mapa;
-using SYSALIX.Garsarel.ATeG.Mobile.Views.Recomendacoes;
 using Plugin.Geolocator.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

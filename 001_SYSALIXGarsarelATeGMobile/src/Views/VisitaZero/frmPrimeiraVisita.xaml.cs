@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using SYSALIX.Garsarel.ATeG.Mobile.Constants;
 using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Helpers;

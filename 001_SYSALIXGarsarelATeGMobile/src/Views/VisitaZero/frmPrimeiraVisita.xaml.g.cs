@@ -4,6 +4,23 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
 {
     public partial class frmPrimeiraVisita : ContentPage
     {
+        #region ... Controles e cores ...
+        private Button btnVoltar, btnEditar, btnDeletar;
+        private Grid pnlPropriedade, pnlNewPropriedade, grdAvisos;
+        private StackLayout stkAvisos;
+        private Label lblNomePropriedade, lblNomeProprietario, lblNomeAtividade, lblData, lblCPF, lblAvisos;
+        private Frame pnlCheckin, pnlRegistroProdutor, pnlGaleria, pnlCheckout, pnlRecomendacoes;
+        private TapGestureRecognizer btnChekin, btnRegistroProdutor, btnGaleria, btnChekout, btnRecomendacoes;
+        private Image imgCheckin, imgRegistroProdutor, imgGaleria, imgCheckout, imgRecomendacoes;
+        private Label lblCheckin, lblDatCheckin, lblRegistroProdutor, lblRegistroProdutor2, lblGaleria, lblGaleria2,
+            lblCheckout, lblDatCheckout, lblRecomendacoes, lblRecomendacoes2;
+
+        static Color _enabledPainelColor = Color.FromHex("#4DB7AD");
+        static Color _disabledPainelColor = Color.FromHex("#CACCD0");
+        static Color _enabledLabelColor = Color.FromHex("#007B6F");
+        static Color _disabledLabelColor = Color.FromHex("#808080");
+        #endregion
+
         private void InitializeComponent()
         {
             var ubuntuFont = (string)Application.Current.Resources["UbuntuFont"];

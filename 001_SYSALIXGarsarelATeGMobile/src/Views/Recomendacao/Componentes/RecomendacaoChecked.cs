@@ -1,9 +1,5 @@
 using SYSALIX.Garsarel.ATeG.Mobile.Helpers;
-using SYSALIX.Garsarel.ATeG.Mobile.Helpers.Extensions;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
-using SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Agenda;
-using SYSALIX.Garsarel.ATeG.Mobile.Views.Agenda;
-using SYSALIX.Garsarel.ATeG.Mobile.Views.Agenda.Detalhes;
 using Plugin.Connectivity;
 using System;
 using Xamarin.Forms;

@@ -1,0 +1,10 @@
+// Stand-in for FFImageLoading.Transformations: the circle crop, as an item of CachedImage.Transformations.
+using FFImageLoading.Work;
+
+namespace FFImageLoading.Transformations
+{
+    public class CircleTransformation : ITransformation
+    {
+        public string Key => "CircleTransformation";
+    }
+}
