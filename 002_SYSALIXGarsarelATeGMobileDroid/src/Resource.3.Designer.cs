@@ -6,7 +6,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Droid {
 	/// <summary>
 	/// Classe da qual a aplicação pode obter recursos, como uma string, layout e imagens
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
 	public partial class Resource {
 		public partial class Styleable {
 			

@@ -1,8 +1,5 @@
-using SYSALIX.Garsarel.ATeG.Mobile.Banco;
 using SYSALIX.Garsarel.ATeG.Mobile.Database.Interfaces;
-using SYSALIX.Garsarel.ATeG.Mobile.Droid.AcessoBanco;
 using System;
-using Java.Util;
 using System.IO;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Droid.Banco

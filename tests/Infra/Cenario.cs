@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Microsoft.AspNetCore.Builder;
+using SYSALIX.Garsarel.ATeG.Mobile.Host;
+using SYSALIX.Garsarel.ATeG.Mobile.Server;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
+{
+    /// <summary>
+    /// Um telefone novo (pasta de dados própria) com o app aberto como o Android abre, e, quando pedido,
+    /// o servidor substituto no 127.0.0.2:80 sobre uma cópia dos dados de exemplo.
+    /// </summary>
+    public sealed class Cenario : IDisposable
+    {
+        public const string EnderecoServidor = "http://127.0.0.2";
+        public const string EnderecoSemServidor = "http://127.0.0.3";
+
+        public string Pasta { get; }
+        public Telefone Telefone { get; private set; }
+        public string Documentos => Path.Combine(Pasta, "app", "Documents");
+        WebApplication servidor;
+
+        public Cenario(bool comServidor = true)
+        {
+            Pasta = Directory.CreateTempSubdirectory("ateg-teste-").FullName;
+            foreach (var v in new[] { "ATEG_CAMERA", "ATEG_GPS", "ATEG_LATEST_VERSION" })
+                Environment.SetEnvironmentVariable(v, null);
+            if (comServidor)
+                LigarServidor();
+            else
+                Environment.SetEnvironmentVariable("ATEG_BASE_ADDRESS", EnderecoSemServidor);
+            Telefone = Telefone.Iniciar(Path.Combine(Pasta, "app"));
+        }
+
+        public void LigarServidor()
+        {
+            string dados = Path.Combine(Pasta, "servidor.json");
+            if (!File.Exists(dados))
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "dados-exemplo.json"), dados);
+            servidor = ServidorAteg.Criar(dados, EnderecoServidor + ":80");
+            servidor.StartAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("ATEG_BASE_ADDRESS", EnderecoServidor);
+        }
+
+        public void DesligarServidor()
+        {
+            servidor?.StopAsync().GetAwaiter().GetResult();
+            servidor?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            servidor = null;
+            Environment.SetEnvironmentVariable("ATEG_BASE_ADDRESS", EnderecoSemServidor);
+        }
+
+        public string Executar(string comando) => Telefone.Executar(comando);
+
+        public string Tela => Telefone.Tela();
+
+        /// <summary>Espera a tela conter o texto; falha o teste mostrando a tela se não aparecer.</summary>
+        public string Esperar(string texto, int ms = 20000)
+        {
+            if (!Telefone.Esperar(t => t.Contains(texto), ms))
+                Assert.Fail($"'{texto}' não apareceu na tela:\n{Tela}\n--- log ---\n{Telefone.Log}");
+            return Tela;
+        }
+
+        /// <summary>Espera uma linha no console dos substitutos ([toast] …).</summary>
+        public void EsperarLog(string texto, int ms = 20000)
+        {
+            var limite = Environment.TickCount64 + ms;
+            while (!Telefone.Log.Contains(texto))
+            {
+                if (Environment.TickCount64 > limite)
+                    Assert.Fail($"'{texto}' não apareceu no log:\n{Telefone.Log}\n--- tela ---\n{Tela}");
+                Telefone.Esperar(_ => false, 100);
+            }
+        }
+
+        /// <summary>Login pela tela de login, como o usuário faz.</summary>
+        public void Entrar(string usuario, string senha)
+        {
+            Executar($"type txtUsuario {usuario}");
+            Executar($"type txtSenha {senha}");
+            Executar("tap btnEntrar");
+        }
+
+        /// <summary>Desliga o telefone e volta o estado estático do app ao de um processo novo.</summary>
+        public void Desligar()
+        {
+            Telefone.NaUI(() =>
+            {
+                foreach (var msg in new[] { "GoToLogin", "GoToHome", "OpenMenu" })
+                    MessagingCenter.Unsubscribe<EventArgs>(Application.Current, msg);
+            });
+            Telefone.Dispose();
+            Telefone = null;
+            var app = typeof(App);
+            foreach (var campo in new[] { "database", "usuarioDatabase", "databaseSistema" })
+                app.GetField(campo, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            app.Assembly.GetType("SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.Global")
+                .GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Abre o app de novo sobre a mesma pasta de dados (um novo processo do Android).</summary>
+        public void Reabrir()
+        {
+            Desligar();
+            Telefone = Telefone.Iniciar(Path.Combine(Pasta, "app"));
+        }
+
+        public void Dispose()
+        {
+            if (Telefone != null)
+                Desligar();
+            DesligarServidor();
+            try { Directory.Delete(Pasta, true); } catch (IOException) { }
+        }
+    }
+}
