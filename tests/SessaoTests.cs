@@ -10,9 +10,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         {
             using var c = new Cenario();
             c.Esperar("txtUsuario");
-            c.Entrar("tecnico", "1234");
-            c.Esperar("VISITAS");
+            c.EntrarTecnicoSincronizado();
             System.Console.Error.WriteLine(c.Tela);
+            System.Console.Error.WriteLine(c.Telefone.Log);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
     /// </summary>
     public sealed class Cenario : IDisposable
     {
-        public const string EnderecoServidor = "http://127.0.0.2";
+        /// <summary>ATEG_TESTE_IP troca o endereço de loopback do servidor (para rodar dois conjuntos de testes ao mesmo tempo).</summary>
+        public static readonly string EnderecoServidor = "http://" + (Environment.GetEnvironmentVariable("ATEG_TESTE_IP") ?? "127.0.0.2");
         public const string EnderecoSemServidor = "http://127.0.0.3";
 
         public string Pasta { get; }
@@ -85,6 +86,18 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             Executar($"type txtUsuario {usuario}");
             Executar($"type txtSenha {senha}");
             Executar("tap btnEntrar");
+        }
+
+        /// <summary>O técnico entra e faz a sincronização inicial (o painel vermelho da agenda).</summary>
+        public void EntrarTecnicoSincronizado()
+        {
+            Entrar("tecnico", "1234");
+            Esperar("pnlSincronizacao");
+            Executar("tap btnSinc");
+            Esperar("Irá ser realizado o processo de sincronização");
+            Executar("answer OK");
+            Esperar("Sincronização realizada com sucesso!");
+            Executar("answer OK");
         }
 
         /// <summary>Desliga o telefone e volta o estado estático do app ao de um processo novo.</summary>
