@@ -131,5 +131,68 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             Assert.Contains($"Produtor 1 | Dat. Visita {Hoje:dd/MM/yyyy} | Sitio 1 | Ref. {Hoje.AddMonths(-1):MM/yyyy}", tela);
             Assert.Contains("Produtor 2 |", tela);
         }
+
+        [Fact]
+        public void Quatro_visitas_no_dia_barram_o_registro_do_produtor_e_uma_nova_visita_zero()
+        {
+            using var c = CenarioComDados(visitasHoje: 3);
+            NovaComCheckin(c);
+            c.Executar("tap btnVoltar");
+            NovaComCheckin(c);
+            RegistrarProdutor(c, "SELECIONAR PROPRIEDADE");
+            c.Esperar("Chacara Tres Irmaos");
+            Fazer(c, "pick ListaPropriedades 0", "[toast] Visita Cadastrada com Sucesso!");
+
+            // Sem foto não há check-out.
+            c.Executar("tap pnlGaleria");
+            c.Esperar("frmGaleriaLista");
+            c.Executar("tap btnVoltar");
+            c.Executar("tap pnlCheckout");
+            c.Esperar("É necessário realizar ao menos um REGISTRO FOTOGRÁFICO");
+            c.Executar("answer OK");
+
+            c.Executar("tap btnVoltar");
+            c.Esperar("2 visitas encontradas!");
+            c.Executar("type txtPesquisa Tres");
+            Assert.DoesNotContain("INCOMPLETA", c.Esperar("1 visitas encontradas!"));
+            c.Executar("type txtPesquisa");
+            c.Executar("pick ListaPrimeirasVisitas 0");
+            c.Executar("tap pnlRegistroProdutor");
+            c.Esperar($"Limite de visitas para o dia {Hoje:dd/MM/yyyy} atingido!");
+            c.Executar("answer OK");
+            c.Executar("tap btnVoltar");
+            c.Executar("tap btnNovo");
+            c.Esperar("Limite de visitas do dia atingido!");
+        }
+
+        [Fact]
+        public void Visita_zero_incompleta_recusa_QR_Code_alheio_fica_salva_e_so_sai_confirmando()
+        {
+            using var c = CenarioComDados(visitasHoje: 0);
+            NovaComCheckin(c);
+            c.Executar("tap pnlCheckin");
+            c.Esperar("CHECK-IN já realizado em:");
+            c.Executar("answer OK");
+
+            Qr(c, 3, tecnico: 999);
+            RegistrarProdutor(c, "LER QR-CODE");
+            c.Esperar("Usuário do ATeG do Computador diferente do acessado pelo aplicativo do Celular.");
+            c.Executar("answer OK");
+            Qr(c, 4, codPropriedade: "8d3c7a1f-4e2b-4b95-9f06-3a7e1d5c8b51");
+            RegistrarProdutor(c, "LER QR-CODE");
+            c.Esperar("Propriedade já cadastrada e com visita vinculada.");
+            c.Executar("answer OK");
+
+            c.Reabrir();
+            AbrirVisitaZero(c);
+            c.Esperar("VISITA ZERO - INCOMPLETA");
+            c.Executar("pick ListaPrimeirasVisitas 0");
+            c.Executar("tap btnDeletar");
+            c.Esperar("Deseja realmente deletar essa Visita Zero Incompleta?");
+            c.Executar("answer NÃO");
+            c.Executar("tap btnDeletar");
+            c.Executar("answer SIM");
+            c.Esperar("Nenhum registro encontrado!");
+        }
     }
 }
