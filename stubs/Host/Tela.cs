@@ -154,6 +154,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Host
                 case ActivityIndicator ai: return "ActivityIndicator " + (ai.IsRunning ? "running" : "stopped");
                 case ProgressBar pb: return "ProgressBar " + pb.Progress.ToString("0.##", CultureInfo.InvariantCulture);
                 case Image img: return "Image" + (img.Source is FileImageSource f ? " " + f.File : "");
+                case WebView w: return "WebView " + Q((w.Source as UrlWebViewSource)?.Url ?? (w.Source as HtmlWebViewSource)?.Html);
                 case ListView _: return $"ListView {nItens} items";
                 case TextCell tc: return "TextCell " + Q(tc.Text) + (string.IsNullOrEmpty(tc.Detail) ? "" : " / " + Q(tc.Detail));
                 case SwitchCell sc: return "SwitchCell " + Q(sc.Text) + (sc.On ? " on" : " off");

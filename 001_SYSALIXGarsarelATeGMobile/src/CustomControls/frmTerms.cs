@@ -7,10 +7,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomControls
     /// </summary>
     public class frmTerms : ContentPage
     {
+        WebView webTermos;
+
         public frmTerms(string url)
         {
             Title = "TERMOS DE USO";
-            Content = new WebView { Source = url };
+            Content = webTermos = new WebView { Source = url };
         }
     }
 }
