@@ -24,7 +24,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
 			options.TryHarder = true;
 			options.PossibleFormats = new List<ZXing.BarcodeFormat>
 			{
-				 ZXing.BarcodeFormat.CODE_128
+				 ZXing.BarcodeFormat.QR_CODE
 			};
 
 			QRCodeView.Options = options;
