@@ -64,7 +64,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             AbrirPropriedades(c);
             LerQr(c, QrPropriedade("1", "\"COD_TECNICO\":101,"));
             c.EsperarLog("[toast] Propriedade adicionada com Sucesso!");
-            LerQr(c, QrPropriedade("2", "\"COD_TECNICO\":\"101\","));
+            LerQr(c, QrPropriedade("2", "\"COD_TECNICO\":101,"));
             var tela = c.Esperar("4 propriedades encontradas!");
             Assert.Contains("[0] Chácara 1 | Nenhuma marcação do local da propriedade encontrada! | Zé 1", tela);
             Assert.Contains("[1] Chácara 2", tela);
