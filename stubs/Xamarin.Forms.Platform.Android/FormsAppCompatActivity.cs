@@ -114,6 +114,10 @@ namespace Xamarin.Forms.Platform.Android
 
         static void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // Android's platform starts a new navigation model for a new MainPage: the modal pages go with the old one.
+            if (sender is Application app && e.PropertyName == "MainPage" && app.MainPage != null)
+                while (app.MainPage.Navigation.ModalStack.Count > 0)
+                    app.MainPage.Navigation.PopModalAsync(false);
             if (watched.Contains(e.PropertyName))
                 Schedule();
         }
