@@ -162,6 +162,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                         user.DSC_LOGIN = auth.Data.Login;
                         user.COD_USUARIO = auth.Data.Cod_Usuario;
                         user.NUM_CPF = auth.Data.Cpf;
+                        user.ROWID = auth.Data.RowId ?? Guid.Empty;
                         databaseSistema.SetUsuario(user);
 
                         SistemaService sistemaService = new SistemaService();
