@@ -174,6 +174,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = auth.Data.Login });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_EMAIL", VALOR = auth.Data.Email });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "SIGLA_UF", VALOR = auth.Data.UF_Regional?.FirstOrDefault() });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = auth.Data.Login });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_TOKEN", VALOR = auth.Data.Token });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "COD_USUARIO", VALOR = auth.Data.Cod_Usuario.ToString() });
                     }
                     else
                     {
@@ -182,6 +185,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_TOKEN", VALOR = UserSistema.DSC_TOKEN });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = UserSistema.DSC_LOGIN });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "COD_USUARIO", VALOR = UserSistema.COD_USUARIO.ToString() });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = UserSistema.DSC_LOGIN });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_TOKEN", VALOR = UserSistema.DSC_TOKEN });
+                        databaseSistema.SetItem(new SISTEMA() { CHAVE = "COD_USUARIO", VALOR = UserSistema.COD_USUARIO.ToString() });
                     }
                     databaseSistema.SetItem(new SISTEMA() { CHAVE = "USUARIO_LOGADO", VALOR = login });
 
