@@ -185,6 +185,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_TOKEN", VALOR = UserSistema.DSC_TOKEN });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = UserSistema.DSC_LOGIN });
                         sistemaService.SetItem(new SISTEMA() { CHAVE = "COD_USUARIO", VALOR = UserSistema.COD_USUARIO.ToString() });
+                        sistemaService.SetItem(new SISTEMA() { CHAVE = "DSC_NOME", VALOR = UserSistema.DSC_NOME });
+                        sistemaService.SetItem(new SISTEMA() { CHAVE = "NUM_CPF", VALOR = UserSistema.NUM_CPF });
                         databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_LOGIN", VALOR = UserSistema.DSC_LOGIN });
                         databaseSistema.SetItem(new SISTEMA() { CHAVE = "DSC_TOKEN", VALOR = UserSistema.DSC_TOKEN });
                         databaseSistema.SetItem(new SISTEMA() { CHAVE = "COD_USUARIO", VALOR = UserSistema.COD_USUARIO.ToString() });
