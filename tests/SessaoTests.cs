@@ -143,6 +143,25 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         }
 
         [Fact]
+        public void Cadastro_sem_servidor_so_aceita_quem_ja_esta_no_telefone_com_a_mesma_senha()
+        {
+            using var c = new Cenario();
+            c.Executar("tap btnCadastro");
+            Cadastrar(c, "Ana Souza", "ana@exemplo.com", "abc", "abc");
+            c.Esperar("(frmNoticiaLista)");
+            Sair(c);
+            c.DesligarServidor();
+            c.Executar("tap btnCadastro");
+            Cadastrar(c, "Ana Souza", "ana@exemplo.com", "abd", "abd");
+            Alerta(c, "Usuário já cadastrado e a senha não confere com a cadastrada.", "(frmCadastro)");
+            Cadastrar(c, "Ana Souza", "ana@exemplo.com", "abc", "abc");
+            c.EsperarLog("[toast] Cadastrado com Sucesso!");
+            c.Esperar("(frmNoticiaLista)");
+            Assert.Contains("btnLogout: Button \"SAIR\"", Menu(c));
+            Sair(c);
+        }
+
+        [Fact]
         public void Visitante_ve_noticias_e_o_rodape_cadastre_se_e_login()
         {
             using var c = new Cenario();
