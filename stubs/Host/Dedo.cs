@@ -43,6 +43,24 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Host
             throw new InvalidOperationException($"Nothing happens when a {e.GetType().Name} is tapped.");
         }
 
+        /// <summary>
+        /// A touch inside row <paramref name="indice"/> of a list: on the row's own tap area (a check box), or, with
+        /// "left"/"right", on the button that swiping the row that way reveals (LeftSwipeTemplate/RightSwipeTemplate).
+        /// </summary>
+        public static void TocarLinha(Element lista, int indice, string lado)
+        {
+            var item = Tela.ItensDaFonte(lista)[indice];
+            var modelo = lista.GetType().GetProperty(lado == null ? "ItemTemplate" : lado == "left" ? "LeftSwipeTemplate" : "RightSwipeTemplate")?.GetValue(lista) as DataTemplate;
+            if (modelo is DataTemplateSelector seletor)
+                modelo = seletor.SelectTemplate(item, lista);
+            var linha = (Element)(modelo ?? throw new InvalidOperationException($"The row has no {lado ?? "item"} template.")).CreateContent();
+            linha.BindingContext = item;
+            linha.Parent = lista;
+            View Achar(Element e) => e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? v
+                : ((IElementController)e).LogicalChildren.Select(Achar).FirstOrDefault(x => x != null);
+            Tocar(Achar(linha) ?? throw new InvalidOperationException("Nothing happens when that row is tapped."));
+        }
+
         public static void Digitar(Element e, string texto)
         {
             if (!(e is InputView campo))

@@ -22,7 +22,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Host
             using (telefone)
             {
                 Console.Write(telefone.Tela());
-                Console.WriteLine("> commands: show, tap NAME, type NAME [TEXT], complete NAME, pick NAME INDEX, date NAME yyyy-MM-dd, drag NAME FROM TO, toggle NAME, back, answer TEXT, set NAME VALUE, quit");
+                Console.WriteLine("> commands: show, tap NAME [INDEX [left|right]], type NAME [TEXT], complete NAME, pick NAME INDEX, date NAME yyyy-MM-dd, drag NAME FROM TO, toggle NAME, back, answer TEXT, set NAME VALUE, quit");
                 string linha;
                 while ((linha = Console.In.ReadLine()) != null)
                 {

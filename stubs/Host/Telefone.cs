@@ -123,7 +123,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Host
                     NaUI(() => Dedo.Digitar(Alvo(Arg(0)), nt.Length > 1 ? nt[1] : ""));
                     break;
                 case "tap":
-                    NaUI(() => Dedo.Tocar(Alvo(Arg(0))));
+                    if (args.Length > 1) // tap LIST INDEX [left|right]: inside a row of a list
+                        NaUI(() => Dedo.TocarLinha(Alvo(Arg(0)), int.Parse(Arg(1), CultureInfo.InvariantCulture), args.Length > 2 ? args[2] : null));
+                    else
+                        NaUI(() => Dedo.Tocar(Alvo(Arg(0))));
                     break;
                 case "complete":
                     NaUI(() => Dedo.Concluir(Alvo(Arg(0))));
@@ -155,7 +158,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Host
                 ?? throw new InvalidOperationException($"No control '{nome}' on the visible page.");
             if (!Host.Tela.Visivel(elemento, pagina))
                 throw new InvalidOperationException($"'{nome}' is not shown.");
-            if (elemento is VisualElement v && !v.IsEnabled)
+            if ((elemento is TapGestureRecognizer ? elemento.Parent : elemento) is VisualElement v && !v.IsEnabled) // a disabled view takes no touch
                 throw new InvalidOperationException($"'{nome}' is disabled.");
             return elemento;
         }
