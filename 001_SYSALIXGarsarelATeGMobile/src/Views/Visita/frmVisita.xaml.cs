@@ -143,14 +143,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         }
 
         /// <summary>
-        /// Each branch first clears the warning panel, so whatever warning a later check in
-        /// _verificaVisita sets is the one left on screen.
+        /// A future visit clears the warning panel. Up to today the property-location warning set
+        /// by CarregaDados stays, unless a later check in _verificaVisita sets another warning.
         /// </summary>
         void _verificaDataFutura()
         {
             if (Registro.DAT_VISITA.Date <= Utils.DateTimeNow().Date)
             {
-                _painelAviso(false, "", "#FF0000", false);
                 _painelCheckIn(true, true);
                 _verificaCheckIn();
                 _verificaCheckOut();
