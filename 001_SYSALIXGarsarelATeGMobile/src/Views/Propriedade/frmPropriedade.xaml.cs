@@ -47,9 +47,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
                 {
                     await Navigation.PopAsync();
 
-                    // Raised after the pop with a null argument, so a handler must not rely on the
-                    // record it receives.
-                    ListarTodos?.Invoke(this, null);
+                    // Raised after the pop with the record (its map location may have changed), so
+                    // the list reloads.
+                    ListarTodos?.Invoke(this, Registro);
                 }
             }
             catch (Exception)
