@@ -56,13 +56,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                 this.lblNomeProprietario.Text = RegistroPropriedade.DSC_NOME;
                 this.lblNomePropriedade.Text = RegistroPropriedade.NM_IMOVEL;
                 this.lblNomeAtividade.Text = RegistroPropriedade.NM_ATIVIDADE;
-
-                // A latitude that is null or 0 counts as no location. That warning is the only one
-                // created clickable; _mapaAtualizado clears it once the map is updated.
-                if (RegistroPropriedade.DSC_LATITUDE == null || RegistroPropriedade.DSC_LATITUDE == 0)
-                    _painelAviso(true, "Nenhuma marcação do local da propriedade encontrada!", "#FF0000", true);
-                else
-                    _painelAviso(false, "", "#FF0000", false);
             }
 
             LiberarCheckout = new Command(() =>
@@ -92,6 +85,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
 
             if (Registro.DAT_VISITA.Date <= Utils.DateTimeNow().Date)
             {
+                // A latitude that is null or 0 counts as no location. That warning is the only one
+                // created clickable; _mapaAtualizado clears it once the map is updated.
+                if (RegistroPropriedade != null && (RegistroPropriedade.DSC_LATITUDE == null || RegistroPropriedade.DSC_LATITUDE == 0))
+                    _painelAviso(true, "Nenhuma marcação do local da propriedade encontrada!", "#FF0000", true);
                 _verificaVisitaRetorno();
                 _verificaRelatorioMensal();
                 _verificaColetaDados();
@@ -143,13 +140,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         }
 
         /// <summary>
-        /// A future visit clears the warning panel. Up to today the property-location warning set
-        /// by CarregaDados stays, unless a later check in _verificaVisita sets another warning.
+        /// Each branch first clears the warning panel, so whatever warning a later check in
+        /// _verificaVisita sets is the one left on screen.
         /// </summary>
         void _verificaDataFutura()
         {
             if (Registro.DAT_VISITA.Date <= Utils.DateTimeNow().Date)
             {
+                _painelAviso(false, "", "#FF0000", false);
                 _painelCheckIn(true, true);
                 _verificaCheckIn();
                 _verificaCheckOut();
