@@ -12,7 +12,6 @@ using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -99,21 +98,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api
             string token = ObterToken();
             var sincronizacaoService = new SincronizacaoService();
             string idSincronizacao = Guid.NewGuid().ToString();
-            var arquivosEnviados = new HashSet<Guid>();
             bool primeiroLote = true;
 
             while (true)
             {
-                // Um arquivo já enviado nesta sincronização não é mandado de novo, mesmo que o
-                // servidor não o tenha devolvido.
-                var arquivos = sincronizacaoService.retornaArquivosNaoSincronizadas()
-                    .Where(w => !arquivosEnviados.Contains(w.ROWID)).ToList();
+                var arquivos = sincronizacaoService.retornaArquivosNaoSincronizadas();
 
                 if (!primeiroLote && arquivos.Count == 0)
                     break;
 
                 var envio = MontarEnvio(sincronizacaoService, primeiroLote, arquivos, sincronizarTudo);
-                arquivos.ForEach(a => arquivosEnviados.Add(a.ROWID));
 
                 var info = new InfoSincronizacaoDictionary().SetExportacao(envio, idSincronizacao);
                 AtualizarProgresso(dialog, info, new InfoProgressSinc
@@ -195,18 +189,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api
                 cliente.Encoding = Encoding.UTF8;
                 cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
                 cliente.Headers[HttpRequestHeader.Authorization] = "Bearer " + token;
-                try
-                {
-                    resposta = await cliente.UploadStringTaskAsync(Global.BASE_ADDRESS_SINCRONIZAR, "POST", corpo);
-                }
-                catch (WebException ex) when (ex.Response != null)
-                {
-                    // Uma recusa com status de erro ainda pode trazer o JSON com as mensagens.
-                    using (var leitor = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8))
-                        resposta = leitor.ReadToEnd();
-                    if (!resposta.TrimStart().StartsWith("{"))
-                        throw;
-                }
+                resposta = await cliente.UploadStringTaskAsync(Global.BASE_ADDRESS_SINCRONIZAR, "POST", corpo);
             }
 
             var retorno = JsonConvert.DeserializeObject<RetornoSincronizacao>(resposta);
@@ -412,17 +395,15 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api
         }
 
         /// <summary>
-        /// Envia a requisição e devolve o corpo. O servidor responde recusas com JSON; um status de
-        /// erro sem JSON vira HttpRequestException.
+        /// Envia a requisição e devolve o corpo (o servidor responde as recusas com status 200 e as
+        /// mensagens no JSON); um status de erro vira HttpRequestException.
         /// </summary>
         private static async Task<string> EnviarAsync(HttpRequestMessage requisicao)
         {
             using (var resposta = await httpClient.SendAsync(requisicao))
             {
-                string conteudo = await resposta.Content.ReadAsStringAsync();
-                if (!resposta.IsSuccessStatusCode && !conteudo.TrimStart().StartsWith("{"))
-                    resposta.EnsureSuccessStatusCode();
-                return conteudo;
+                resposta.EnsureSuccessStatusCode();
+                return await resposta.Content.ReadAsStringAsync();
             }
         }
         #endregion
