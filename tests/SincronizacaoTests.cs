@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using SYSALIX.Garsarel.ATeG.Mobile.Api.AtegWeb;
+using SYSALIX.Garsarel.ATeG.Mobile.Api.Comum.Sincronizar.Model;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
+using System.Collections.Generic;
 using Xunit;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
@@ -103,6 +106,28 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             Assert.Contains("-- alert: Ooops!", tela);
             Assert.Contains(Badge + "\"1\"", c.Executar("answer OK"));
             Assert.Null(VisitaNoServidor(c, c.Telefone.NaUI(() => App.Database._conexao.Table<VISITA>().ToList().Single(v => v.DAT_SINCRONIZACAO == null).ROWID)));
+        }
+
+        [Fact]
+        public void Andamento_conta_cada_colecao_e_combina_envio_e_recebimento()
+        {
+            var envio = new ResultSincronizacao { VISITA = new List<VISITA> { new VISITA(), new VISITA() }, PROPRIEDADE = new List<PROPRIEDADE> { new PROPRIEDADE() } };
+            var info = new InfoSincronizacaoDictionary().SetExportacao(envio, "lote-1");
+            info.SetImportacao(new ResultSincronizacao { VISITA = new List<VISITA> { new VISITA(), new VISITA(), new VISITA(), new VISITA() } }, "lote-2");
+
+            // Coleções nulas contam zero; Users e UltimaSincronizacao ficam de fora; a chave guarda o primeiro lote.
+            Assert.Equal(0, info["ARQUIVO_VISITA"].Exportados.Quantidade);
+            Assert.False(info.ContainsKey("Users"));
+            Assert.Equal("lote-1", info["VISITA"].ROWID);
+            Assert.Equal(2 + 1 + 4, info.Quantidade);
+
+            info["VISITA"].Exportados.QuantidadeProcessada = 2;
+            info["VISITA"].Importados.QuantidadeProcessada = 1;
+            info["PROPRIEDADE"].Exportados.QuantidadeProcessada = 1;
+            Assert.Equal(4, info.QuantidadeProcessada);
+            Assert.Equal(62.5m, info["VISITA"].PorcentagemGeral);       // (2/2 + 1/4) / 2
+            Assert.Equal(100m, info["PROPRIEDADE"].PorcentagemGeral);   // só o envio
+            Assert.Equal(0m, info["VISITA_ZERO"].PorcentagemGeral);     // nada dos dois lados
         }
     }
 }
