@@ -25,6 +25,28 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             c.Esperar("(frmAgendaLista)");
         }
 
+        /// <summary>As visitas de exemplo (onde estão na cópia do servidor) e a cor da sua situação no calendário:
+        /// check-out feito, só check-in, sem check-in.</summary>
+        static readonly (DateTime dia, string cor)[] VisitasDeExemplo =
+        {
+            (Cenario.Dia(new DateTime(2026, 12, 3, 8, 0, 0)), "#FF007B6F"), (Cenario.Dia(new DateTime(2026, 12, 10, 9, 0, 0)), "#FFFFA500"),
+            (Cenario.Dia(new DateTime(2026, 12, 18, 8, 0, 0)), "#FFB4B4B4"), (Cenario.Dia(new DateTime(2026, 12, 18, 14, 0, 0)), "#FFB4B4B4"),
+            (Cenario.Dia(new DateTime(2027, 1, 12, 9, 0, 0)), "#FFB4B4B4"),
+        };
+
+        static readonly string[] NomesDosMeses = { "JANEIRO", "FEVEREIRO", "MARÇO", "ABRIL", "MAIO", "JUNHO",
+            "JULHO", "AGOSTO", "SETEMBRO", "OUTUBRO", "NOVEMBRO", "DEZEMBRO" };
+
+        /// <summary>As marcas que o mês deve ter: as visitas de exemplo e as <paramref name="outras"/> que caem nas
+        /// seis semanas que o calendário mostra (a partir do domingo antes do dia 1º).</summary>
+        static string MarcasEsperadas(DateTime mes, params (DateTime dia, string cor)[] outras)
+        {
+            var inicio = new DateTime(mes.Year, mes.Month, 1);
+            inicio = inicio.AddDays(-(int)inicio.DayOfWeek);
+            return string.Join(" ", VisitasDeExemplo.Concat(outras).Where(v => v.dia >= inicio && v.dia < inicio.AddDays(42))
+                .OrderBy(v => v.dia).Select(v => $"{v.dia:dd/MM}={v.cor}"));
+        }
+
         static string Marcas(Cenario c) => c.Telefone.NaUI(() => string.Join(" ",
             c.Telefone.Achar<SfCalendar>("calendar").DataSource.OrderBy(e => e.StartTime).Select(e => $"{e.StartTime:dd/MM}={e.Color.ToHex()}")));
 
@@ -69,10 +91,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             using var c = new Cenario();
             c.EntrarTecnicoSincronizado();
 
-            IrParaMes(c, new DateTime(2026, 12, 1));
-            Assert.Equal("03/12=#FF007B6F 10/12=#FFFFA500 18/12=#FFB4B4B4 18/12=#FFB4B4B4", Marcas(c));
-            c.Executar("tap btnRight");
-            Assert.Equal("12/01=#FFB4B4B4", Marcas(c));
+            // Do mês da primeira visita de exemplo ao da última: cada mês marca as suas, na cor da situação
+            // (com o exemplo em 13/12/2026: "03/12=#FF007B6F 10/12=#FFFFA500 18/12=#FFB4B4B4 18/12=#FFB4B4B4", depois "12/01=#FFB4B4B4").
+            var mes = new DateTime(VisitasDeExemplo[0].dia.Year, VisitasDeExemplo[0].dia.Month, 1);
+            IrParaMes(c, mes);
+            Assert.Equal(MarcasEsperadas(mes), Marcas(c));
+            while ((mes = mes.AddMonths(1)) <= VisitasDeExemplo[^1].dia)
+            {
+                c.Executar("tap btnRight");
+                Assert.Equal(MarcasEsperadas(mes), Marcas(c));
+            }
 
             // Dia vazio: o formulário de nova visita; salvar volta à agenda com a marca e o item pendente.
             NovaVisita(c, Dia);
@@ -80,7 +108,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             c.EsperarLog("[toast] Adicionado com Sucesso!");
             Assert.Contains("bgItensSinc: SfBadgeView \"1\"", c.Tela);
             IrParaMes(c, Dia);
-            Assert.Equal($"{Dia:dd/MM}=#FFB4B4B4", Marcas(c));
+            Assert.Equal(MarcasEsperadas(Dia, (Dia, "#FFB4B4B4")), Marcas(c));
 
             c.Executar("tap lnkData");
             Assert.Equal(Customs.Utils.DateTimeNow().Month, c.Telefone.NaUI(() => c.Telefone.Achar<SfCalendar>("calendar").DisplayDate.Month));
@@ -95,7 +123,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             using var c = new Cenario();
             c.EntrarTecnicoSincronizado();
 
-            var tela = c.Executar("date calendar 2026-12-18");
+            var tela = c.Executar("date calendar " + Cenario.Dia("2026-12-18"));
             Assert.Contains("[0] Ana Souza Lima | 1 ª Visita | Sítio Santa Luzia", tela);
             Assert.Contains("[1] Antônio Pereira da Costa | 2 ª Visita | Fazenda Boa Vista", tela);
 
@@ -105,7 +133,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             Assert.Contains("[1] Ana Souza Lima | 2 ª Visita", tela);
 
             tela = c.Executar("tap btnRight");
-            Assert.Contains("19 - DEZEMBRO - 2026", tela);
+            var seguinte = Cenario.Dia(new DateTime(2026, 12, 19));
+            Assert.Contains($"{seguinte:dd} - {NomesDosMeses[seguinte.Month - 1]} - {seguinte:yyyy}", tela);
             Assert.DoesNotContain("ListaVisitas", tela);
             Assert.Contains("imgNovo", tela);
             tela = c.Executar("tap btnLeft");

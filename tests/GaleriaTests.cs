@@ -11,7 +11,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
     /// <summary>JOBS 12–13: fotos da visita (câmera → carimbo → editor) e ver, renomear, deletar e baixar uma foto.</summary>
     public class GaleriaTests
     {
-        // A visita de 10/12/2026 (Fazenda Boa Vista) tem check-in e uma foto que só o servidor tem.
+        // A visita de 10/12/2026 do exemplo (Fazenda Boa Vista) tem check-in e uma foto que só o servidor tem.
         const string FotoServidor = "b3f8d1c6-2a9e-4b54-8c17-4e6a0d2f9c01";
 
         static void AbrirGaleria(Cenario c, string dia)
@@ -48,7 +48,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             }
             Environment.SetEnvironmentVariable("ATEG_CAMERA", foto);
             Environment.SetEnvironmentVariable("ATEG_GPS", "-16.68,-49.25");
-            AbrirGaleria(c, "2026-12-10");
+            AbrirGaleria(c, Cenario.Dia("2026-12-10"));
 
             foreach (var n in new[] { 1, 2 })
             {
@@ -91,7 +91,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
 
             c.Executar("back");
             c.Executar("back");
-            c.Executar("date calendar 2026-12-03");
+            c.Executar("date calendar " + Cenario.Dia("2026-12-03"));
             c.Executar("pick ListaVisitas 0");
             c.Executar("tap btnGaleria");
             var tela = c.Esperar("VISITA JÁ VINCULADA AO RELATÓRIO MENSAL FINALIZADO");
@@ -102,7 +102,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         public void Foto_do_servidor_e_baixada_renomeada_e_deletada()
         {
             using var c = new Cenario();
-            AbrirGaleria(c, "2026-12-10");
+            AbrirGaleria(c, Cenario.Dia("2026-12-10"));
             c.Executar("pick ListaGaleria 0");
             c.Executar("tap grdDownload");
             c.EsperarLog("[toast] Download realizado com sucesso!");
@@ -110,7 +110,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             var baixada = Fotos(c).Single();
             Assert.StartsWith("iVBORw0KGgo", baixada.BASE64);
             // O download não conta como mudança local: não volta ao servidor.
-            Assert.Equal(new DateTime(2026, 12, 10, 9, 20, 0), baixada.DAT_ALTERACAO);
+            Assert.Equal(Cenario.Dia(new DateTime(2026, 12, 10, 9, 20, 0)), baixada.DAT_ALTERACAO);
 
             c.Executar("type txtNome  ");
             c.Executar("tap btnSalvar");
@@ -137,7 +137,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         public void Download_sem_servidor_ou_sem_a_imagem_no_servidor_avisa_e_mantem_o_botao()
         {
             using var c = new Cenario();
-            AbrirGaleria(c, "2026-12-10");
+            AbrirGaleria(c, Cenario.Dia("2026-12-10"));
             c.Executar("pick ListaGaleria 0");
 
             c.DesligarServidor();

@@ -81,14 +81,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         {
             using var c = new Cenario();
             c.EntrarTecnicoSincronizado();
-            AbrirVisita(c, "2026-12-03", 0); // relatório mensal finalizado, propriedade sem local
+            AbrirVisita(c, Cenario.Dia("2026-12-03"), 0); // relatório mensal finalizado, propriedade sem local
             var tela = c.Esperar("VISITA JÁ VINCULADA AO RELATÓRIO MENSAL FINALIZADO");
             Assert.Contains("pnlRecomendacoes: Frame (disabled)", tela);
             Assert.Throws<InvalidOperationException>(() => c.Executar("tap btnRecomendacoes"));
-            Alerta(c, "tap btnChekin", "CHECK-IN já realizado em:\n   03/12/2026 08:20");
+            Alerta(c, "tap btnChekin", $"CHECK-IN já realizado em:\n   {Cenario.Dia(new DateTime(2026, 12, 3, 8, 20, 0)):dd/MM/yyyy HH:mm}");
             c.Executar("back");
             c.Executar("back");
-            AbrirVisita(c, "2026-12-18", 0); // futura: sem aviso, nada se atualiza
+            AbrirVisita(c, Cenario.Dia("2026-12-18"), 0); // futura: sem aviso, nada se atualiza
             Assert.DoesNotContain("lblAvisos", c.Tela);
             Alerta(c, "tap btnMaps", "Não é possivel atualizar informações da visita com data futura.");
         }
@@ -194,7 +194,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         {
             using var c = new Cenario();
             c.EntrarTecnicoSincronizado();
-            AbrirVisita(c, "2026-12-10", 0);
+            AbrirVisita(c, Cenario.Dia("2026-12-10"), 0);
             c.Executar("tap btnRecomendacoes");
             c.Esperar("Limpar e desinfetar os bebedouros semanalmente.");
             Guid Situacao(int n) => c.Telefone.NaUI(() => App.Database._conexao.Table<REL_VISITA_RECOMENDACAO>()
@@ -214,7 +214,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         {
             using var c = new Cenario();
             c.EntrarTecnicoSincronizado();
-            AbrirVisita(c, "2026-12-10", 0);
+            AbrirVisita(c, Cenario.Dia("2026-12-10"), 0);
             c.Executar("tap btnSincNovamente");
             c.Esperar("Deseja forçar a sincronização dessa visita novamente?");
             c.Executar("answer SIM");
@@ -224,7 +224,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             c.Executar("answer OK");
             var servidor = File.ReadAllText(Path.Combine(c.Pasta, "servidor.json"));
             var dados = Newtonsoft.Json.Linq.JObject.Parse(servidor)["DADOS"]["tecnico"];
-            // A visita e a sua foto voltam a ser enviadas (a última sincronização delas era de 10/12).
+            // A visita e a sua foto voltam a ser enviadas (a última sincronização delas era a de 10/12 no exemplo).
             Assert.Equal(Utils.DateTimeNow().Date, ((DateTime)dados["VISITA"]["0a6d2f8b-3c5e-4a17-9d42-7e1b4c9f2a82"]["DAT_SINCRONIZACAO"]).Date);
             Assert.Equal(Utils.DateTimeNow().Date, ((DateTime)dados["ARQUIVO_VISITA"]["b3f8d1c6-2a9e-4b54-8c17-4e6a0d2f9c01"]["DAT_SINCRONIZACAO"]).Date);
         }
