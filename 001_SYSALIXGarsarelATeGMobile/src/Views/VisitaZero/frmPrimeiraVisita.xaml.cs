@@ -365,7 +365,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
         }
         /// <summary>
         /// Burns the label and time into the bottom-left corner of the photo, encodes it as JPEG at
-        /// quality 70, and stores it as Base64 in the gallery linked to Registro.ROWID.
+        /// quality 70, and stores it as Base64 in the gallery linked to Registro.ROWID, or to the
+        /// Visita Zero's ROWID while it has no VISITA yet.
         /// </summary>
         private async Task AddRegistroFotografico(MediaFile _mediaFile, int _classificacao)
         {
@@ -422,7 +423,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 _newRegistroGaleria.DSC_MIME_TYPE = "image/jpeg";
                 _newRegistroGaleria.NOM_ARQUIVO = _novoNomeArquivo;
                 _newRegistroGaleria.COD_TIPO_ARQUIVO_VISITA = 1;
-                _newRegistroGaleria.COD_VISITA = Registro.ROWID;
+                _newRegistroGaleria.COD_VISITA = Registro?.ROWID ?? RegistroVisitaZero.ROWID;
                 _newRegistroGaleria.DSC_PATH = _mediaFile.AlbumPath;
                 _newRegistroGaleria.BASE64 = base64;
                 _newRegistroGaleria.NU_CLASSIFICACAO = _classificacao;
