@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -50,9 +51,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         static string Marcas(Cenario c) => c.Telefone.NaUI(() => string.Join(" ",
             c.Telefone.Achar<SfCalendar>("calendar").DataSource.OrderBy(e => e.StartTime).Select(e => $"{e.StartTime:dd/MM}={e.Color.ToHex()}")));
 
+        /// <summary>O mês que a agenda mostra em lblCalendarioAno.</summary>
+        static DateTime MesNaTela(Cenario c) =>
+            DateTime.ParseExact(c.Telefone.Achar<Xamarin.Forms.Label>("lblCalendarioAno").Text, "MMMM yyyy", CultureInfo.CurrentCulture);
+
         static void IrParaMes(Cenario c, DateTime mes)
         {
-            var atual = c.Telefone.NaUI(() => c.Telefone.Achar<SfCalendar>("calendar").DisplayDate);
+            var atual = MesNaTela(c);
             for (int n = (mes.Year - atual.Year) * 12 + mes.Month - atual.Month; n != 0; n -= Math.Sign(n))
                 c.Executar(n > 0 ? "tap btnRight" : "tap btnLeft");
         }
@@ -111,7 +116,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             Assert.Equal(MarcasEsperadas(Dia, (Dia, "#FFB4B4B4")), Marcas(c));
 
             c.Executar("tap lnkData");
-            Assert.Equal(Customs.Utils.DateTimeNow().Month, c.Telefone.NaUI(() => c.Telefone.Achar<SfCalendar>("calendar").DisplayDate.Month));
+            Assert.Equal(Customs.Utils.DateTimeNow().Month, MesNaTela(c).Month);
             // Dia com visita: a lista do dia.
             Assert.Contains("Sítio Santa Luzia", c.Executar($"date calendar {Dia:yyyy-MM-dd}"));
             Assert.Contains("(frmListaVista)", c.Tela);

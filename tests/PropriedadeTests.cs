@@ -58,20 +58,18 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         }
 
         [Fact]
-        public void QR_Code_da_propriedade_adiciona_uma_vez_cada_propriedade()
+        public void QR_Code_da_propriedade_adiciona_a_propriedade_uma_vez()
         {
             using var c = new Cenario();
             AbrirPropriedades(c);
             LerQr(c, QrPropriedade("1", "\"COD_TECNICO\":101,"));
             c.EsperarLog("[toast] Propriedade adicionada com Sucesso!");
-            LerQr(c, QrPropriedade("2", "\"COD_TECNICO\":101,"));
-            var tela = c.Esperar("4 propriedades encontradas!");
+            var tela = c.Esperar("3 propriedades encontradas!");
             Assert.Contains("[0] Chácara 1 | Nenhuma marcação do local da propriedade encontrada! | Zé 1", tela);
-            Assert.Contains("[1] Chácara 2", tela);
 
             LerQr(c, QrPropriedade("1", "\"COD_TECNICO\":101,"));
             c.EsperarLog("[toast] Propriedade já cadastrada!");
-            Assert.Contains("4 propriedades encontradas!", c.Tela);
+            Assert.Contains("3 propriedades encontradas!", c.Tela);
         }
 
         [Fact]

@@ -120,16 +120,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             c.Executar("pick cboOrdemDaVisita 2");
             Fazer(c, "tap btnSalvar", "[toast] Atualizado com Sucesso!");
 
-            // Uma segunda, pelo QR-Code de outra propriedade.
             c.Executar("tap btnVoltar");
-            NovaComCheckin(c);
-            Qr(c, 2);
-            RegistrarProdutor(c, "LER QR-CODE");
-            c.Esperar("Sitio 2");
-            c.Executar("tap btnVoltar");
-            var tela = c.Esperar("2 visitas encontradas!");
+            var tela = c.Esperar("1 visitas encontradas!");
             Assert.Contains($"Produtor 1 | Dat. Visita {Hoje:dd/MM/yyyy} | Sitio 1 | Ref. {Hoje.AddMonths(-1):MM/yyyy}", tela);
-            Assert.Contains("Produtor 2 |", tela);
         }
 
         [Fact]

@@ -25,12 +25,7 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(Context context, Type type)
-        {
-            ClassName = type.FullName;
-        }
-
-        public string ClassName { get; }
+        public ComponentName(Context context, Type type) { }
     }
 
     public interface IServiceConnection
@@ -204,10 +199,4 @@ namespace Android.Provider
             public const string IsPending = IMediaColumns.IsPending;
         }
     }
-}
-
-namespace Android.Graphics
-{
-    // Present so that `using Android.Graphics;` in Banco/SaveToGallery.cs resolves; nothing of it is called.
-    public sealed class Bitmap : Java.Lang.Object { }
 }

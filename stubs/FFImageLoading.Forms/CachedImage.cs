@@ -6,10 +6,7 @@ using Xamarin.Forms;
 
 namespace FFImageLoading.Work
 {
-    public interface ITransformation
-    {
-        string Key { get; }
-    }
+    public interface ITransformation { }
 }
 
 namespace FFImageLoading.Forms

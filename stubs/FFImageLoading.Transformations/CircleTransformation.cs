@@ -3,8 +3,5 @@ using FFImageLoading.Work;
 
 namespace FFImageLoading.Transformations
 {
-    public class CircleTransformation : ITransformation
-    {
-        public string Key => "CircleTransformation";
-    }
+    public class CircleTransformation : ITransformation { }
 }

@@ -30,8 +30,6 @@ namespace Plugin.Media.Abstractions
         public string Path { get; }
         public string AlbumPath { get; }
 
-        public Stream GetStream() => File.OpenRead(Path);
-
         public void Dispose() { }
     }
 

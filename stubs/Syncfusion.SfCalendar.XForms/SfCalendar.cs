@@ -17,7 +17,6 @@ namespace Syncfusion.SfCalendar.XForms
     {
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
-        public string Subject { get; set; }
         public Color Color { get; set; }
     }
 
@@ -46,7 +45,6 @@ namespace Syncfusion.SfCalendar.XForms
     public class MonthChangedEventArgs : EventArgs
     {
         public DateTime CurrentValue { get; set; }
-        public DateTime PreviousValue { get; set; }
     }
 
     public class SfCalendar : ContentView
@@ -69,16 +67,12 @@ namespace Syncfusion.SfCalendar.XForms
         public bool ShowNavigationButtons { get; set; } = true;
         public bool ShowLeadingAndTrailingDays { get; set; } = true;
         public MonthViewSettings MonthViewSettings { get; set; } = new MonthViewSettings();
-        public DateTime? SelectedDate { get; set; }
 
         public View HeaderView
         {
             get => Content;
             set => Content = value;
         }
-
-        /// <summary>The first day of the month on show.</summary>
-        public DateTime DisplayDate => _month;
 
         /// <summary>The 42 days of the 6-week grid of the month on show.</summary>
         public IList<DateTime> VisibleDates
@@ -110,7 +104,6 @@ namespace Syncfusion.SfCalendar.XForms
         /// <summary>Host entry point: the user taps the given day.</summary>
         public void RaiseCalendarTapped(DateTime date)
         {
-            SelectedDate = date.Date;
             OnCalendarTapped?.Invoke(this, new CalendarTappedEventArgs { DateTime = date.Date });
         }
 
@@ -119,16 +112,15 @@ namespace Syncfusion.SfCalendar.XForms
         private void ShowMonth(DateTime month)
         {
             if (month == _month) return;
-            var previous = _month;
             _month = month;
-            LoadMonth(previous);
+            LoadMonth();
         }
 
-        private void LoadMonth(DateTime previous)
+        private void LoadMonth()
         {
             foreach (var day in VisibleDates)
                 OnMonthCellLoaded?.Invoke(this, new MonthCellLoadedEventArgs { Date = day, TextColor = Color.Default });
-            MonthChanged?.Invoke(this, new MonthChangedEventArgs { CurrentValue = _month, PreviousValue = previous });
+            MonthChanged?.Invoke(this, new MonthChangedEventArgs { CurrentValue = _month });
         }
 
         // The real calendar loads its first month when it is put on screen. Here that is the first
@@ -173,7 +165,7 @@ namespace Syncfusion.SfCalendar.XForms
             if (_shown) return;
             _shown = true;
             _page.Appearing -= PageAppearing;
-            LoadMonth(_month);
+            LoadMonth();
         }
     }
 }

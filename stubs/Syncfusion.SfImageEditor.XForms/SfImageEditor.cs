@@ -3,7 +3,6 @@
 // (<data folder>/ImageEditor/) and raises ImageSaved with its path. The host selects toolbar items
 // through RaiseToolbarItemSelected.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -43,7 +42,6 @@ namespace Syncfusion.SfImageEditor.XForms
 
     public class SfImageEditor : View
     {
-        private readonly HashSet<string> _hidden = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private ImageSource _source;
 
         public ImageSource Source
@@ -56,12 +54,8 @@ namespace Syncfusion.SfImageEditor.XForms
 
         public event EventHandler<ImageSavedEventArgs> ImageSaved;
 
-        /// <summary>Names, comma separated, of the built-in toolbar items to show or hide.</summary>
-        public void SetToolbarItemVisibility(string names, bool visible)
-        {
-            foreach (var name in (names ?? "").Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
-                if (visible) _hidden.Remove(name); else _hidden.Add(name);
-        }
+        /// <summary>Shows or hides built-in toolbar items: this stand-in draws none, so nothing changes.</summary>
+        public void SetToolbarItemVisibility(string names, bool visible) { }
 
         /// <summary>Drops the edits: this stand-in makes none, so the image stays as it was given.</summary>
         public void Reset() { }

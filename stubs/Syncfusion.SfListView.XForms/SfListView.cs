@@ -29,11 +29,7 @@ namespace Syncfusion.ListView.XForms
         public object ItemData { get; set; }
     }
 
-    public class ItemSelectionChangedEventArgs : EventArgs
-    {
-        public ObservableCollection<object> AddedItems { get; } = new ObservableCollection<object>();
-        public ObservableCollection<object> RemovedItems { get; } = new ObservableCollection<object>();
-    }
+    public class ItemSelectionChangedEventArgs : EventArgs { }
 
     public class ItemDraggingEventArgs : EventArgs
     {
@@ -98,16 +94,12 @@ namespace Syncfusion.ListView.XForms
         /// <summary>Host entry point: the user taps the row showing itemData.</summary>
         public void RaiseItemTapped(object itemData)
         {
-            var args = new ItemSelectionChangedEventArgs();
-            foreach (var old in SelectedItems.ToList())
-                args.RemovedItems.Add(old);
             SelectedItems.Clear();
             SelectedItems.Add(itemData);
-            args.AddedItems.Add(itemData);
             SelectedItem = itemData;
 
             ItemTapped?.Invoke(this, new ItemTappedEventArgs { ItemData = itemData });
-            SelectionChanged?.Invoke(this, args);
+            SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs());
         }
 
         /// <summary>

@@ -11,8 +11,6 @@ namespace Xamarin.Essentials
 
     public class GeolocationRequest
     {
-        public GeolocationRequest() { }
-
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
             DesiredAccuracy = accuracy;

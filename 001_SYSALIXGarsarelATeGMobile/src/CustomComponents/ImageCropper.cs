@@ -11,8 +11,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
     {
         public enum CropShapeType
         {
-            Rectangle,
-            Oval
+            Rectangle
         }
 
         public string PageTitle { get; set; }

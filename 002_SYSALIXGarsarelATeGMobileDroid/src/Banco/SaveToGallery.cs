@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Android.Provider;
 using SYSALIX.Garsarel.ATeG.Mobile.Database.Interfaces;
