@@ -21,9 +21,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Droid.Banco
                 var values = new ContentValues();
                 values.Put(MediaStore.IMediaColumns.DisplayName, fileName);
                 values.Put(MediaStore.MediaColumns.MimeType, "image/png");
-                // There is no separator, so the value is the Pictures folder name with ATEG joined
-                // straight onto it.
-                values.Put(MediaStore.IMediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + "ATEG");
+                // The ATEG folder under Pictures, e.g. "Pictures/ATEG".
+                values.Put(MediaStore.IMediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + "/ATEG");
                 // IsPending 1 hides the entry from other apps until it is later set back to 0.
                 values.Put(MediaStore.IMediaColumns.IsPending, 1);
             }
