@@ -185,6 +185,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             tela = c.Executar("tap btnEditar");
             Assert.Contains("lblTitle: Label \"Editando Visita\"", tela);
             Assert.Contains("cboOrdemDaVisita: Picker \"2ª Visita\" of 3", tela);
+            // Noutro dia e de volta ao da visita: a sua ordem volta à lista, escolhida.
+            c.Executar($"date cboData {Dia.AddDays(1):yyyy-MM-dd}");
+            Assert.Contains("cboOrdemDaVisita: Picker \"2ª Visita\" of 3", c.Executar($"date cboData {Dia:yyyy-MM-dd}"));
             c.Executar("pick cboOrdemDaVisita 2");
             c.Executar("tap btnSalvar");
             c.EsperarLog("[toast] Atualizado com Sucesso!");
@@ -224,6 +227,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             tela = c.Executar("tap btnRight");
             Assert.Contains("[0] Ana Souza Lima | (VISITA ZERO) | 1 ª Visita", tela);
             Assert.Contains("(frmPrimeiraVisita)", c.Executar("pick ListaVisitas 0"));
+            // Editando a Visita Zero: do dia cheio de volta ao seu dia, a sua ordem é oferecida e escolhida.
+            c.Executar("tap btnEditar");
+            Assert.Contains("Limite de visitas atingido!", c.Executar($"date cboData {Dia.AddDays(1):yyyy-MM-dd}"));
+            tela = c.Executar($"date cboData {Dia.AddDays(2):yyyy-MM-dd}");
+            Assert.Contains("cboOrdemDaVisita: Picker \"1ª Visita\" of 4", tela);
+            Assert.Contains("btnSalvar", tela);
+            c.Executar("tap btnClose");
             c.Executar("back");
             c.Executar("pick ListaVisitas 1");
             Assert.Contains("cboOrdemDaVisita: Picker (none) of 4", c.Executar("tap btnEditar"));

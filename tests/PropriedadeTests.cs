@@ -67,6 +67,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
             var tela = c.Esperar("3 propriedades encontradas!");
             Assert.Contains("[0] Chácara 1 | Nenhuma marcação do local da propriedade encontrada! | Zé 1", tela);
 
+            // Sem COD_USUARIO no SISTEMA do usuário, o técnico do QR-Code é conferido pelo login guardado.
+            c.Telefone.NaUI(() => new SYSALIX.Garsarel.ATeG.Mobile.Services.SistemaService().DeleteItem("COD_USUARIO"));
             LerQr(c, QrPropriedade("1", "\"COD_TECNICO\":101,"));
             c.EsperarLog("[toast] Propriedade já cadastrada!");
             Assert.Contains("3 propriedades encontradas!", c.Tela);

@@ -1,3 +1,6 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
@@ -54,9 +57,19 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Tests
         public void Login_online_e_depois_offline_com_o_usuario_comum()
         {
             using var c = new Cenario();
+            string SenhaGuardada() => c.Telefone.NaUI(() => App.DatabaseSistema.GetUsuario("COMUM").DSC_SENHA);
             c.Entrar("comum", "1234");
             c.Esperar("(frmNoticiaLista)");
+            string primeira = SenhaGuardada();
             Sair(c);
+            // A senha guardada leva sal: o mesmo login grava outro texto.
+            c.Entrar("comum", "1234");
+            c.Esperar("(frmNoticiaLista)");
+            Assert.NotEqual(primeira, SenhaGuardada());
+            Sair(c);
+            // Sem servidor entra também quem foi guardado na forma antiga (HMAC-SHA1 com o login como chave).
+            c.Telefone.NaUI(() => App.DatabaseSistema._conexao.Execute("UPDATE USUARIO SET DSC_SENHA = ? WHERE DSC_USUARIO = 'COMUM'",
+                Convert.ToBase64String(new HMACSHA1(Encoding.UTF8.GetBytes("COMUM")).ComputeHash(Encoding.UTF8.GetBytes("1234")))));
             c.DesligarServidor();
             c.Entrar("Comum", "1234");
             c.Esperar("(frmNoticiaLista)");

@@ -50,12 +50,15 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             var requestRead = await AtegPermissions.CheckAndRequestPermission<Permissions.StorageRead>();
             var requestWrite = await AtegPermissions.CheckAndRequestPermission<Permissions.StorageWrite>();
 
-            // Both read and write must be granted; any other combination reports Unknown, never
-            // Denied, so GetPermissionsDenied never lists storage.
+            // Both read and write must be granted; either one denied reports Denied, so
+            // GetPermissionsDenied lists storage, and any other combination reports Unknown.
             if (requestRead == PermissionStatus.Granted && requestWrite == PermissionStatus.Granted)
             {
                 return PermissionStatus.Granted;
             }
+
+            if (requestRead == PermissionStatus.Denied || requestWrite == PermissionStatus.Denied)
+                return PermissionStatus.Denied;
 
             return PermissionStatus.Unknown;
         }

@@ -135,6 +135,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             }
             catch (Exception)
             {
+                // Location off or not allowed: photo check-in/out is unlocked, as on the other
+                // paths with no fix.
+                habilitarCheckInOutFoto();
                 return null;
             }
         }

@@ -106,11 +106,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             switch (e.StatusType)
             {
                 case GestureStatus.Running:
-                    // Bounds come from the unscaled content size against the screen size, not from
-                    // the current scale. Content 500 wide on a 360 screen allows TranslationX from
-                    // -140 to 0.
-                    Content.TranslationX = Math.Max(Math.Min(0, xOffset + e.TotalX), -Math.Abs(Content.Width - App.ScreenWidth));
-                    Content.TranslationY = Math.Max(Math.Min(0, yOffset + e.TotalY), -Math.Abs(Content.Height - App.ScreenHeight));
+                    // Bounds come from the content size at the current scale against the screen
+                    // size. Content 360 wide at scale 2 on a 360 screen allows TranslationX from
+                    // -360 to 0, the same range the pinch allows.
+                    Content.TranslationX = Math.Max(Math.Min(0, xOffset + e.TotalX), -Math.Abs(Content.Width * currentScale - App.ScreenWidth));
+                    Content.TranslationY = Math.Max(Math.Min(0, yOffset + e.TotalY), -Math.Abs(Content.Height * currentScale - App.ScreenHeight));
                     break;
                 case GestureStatus.Completed:
                     // Stores the final position so the next pan or pinch continues from it.

@@ -10,7 +10,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
     public class SwipeListener : PanGestureRecognizer
     {
         /// <summary>
-        /// Receives exactly one callback per completed gesture.
+        /// Receives exactly one callback per completed gesture; the distances are reset after it.
         /// </summary>
         private ISwipeCallBack mISwipeCallback;
 
@@ -67,6 +67,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
                         mISwipeCallback.onBottomSwipe(view);
                     else
                         mISwipeCallback.onNothingSwiped(view);
+
+                    // The next gesture starts from zero, so one without Running updates is no swipe.
+                    translatedX = 0;
+                    translatedY = 0;
                     break;
             }
         }

@@ -60,6 +60,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
                         mISwipeCallback.onRightSwipe(view);
                     else                     
                         mISwipeCallback.onNothingSwiped(view);
+
+                    // The next gesture starts from zero, so one without Running updates is no swipe.
+                    translatedX = 0;
                     break;
             }
         }

@@ -39,9 +39,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Helpers
                 {// Validar se o usuário do app é o mesmo do ATeG Computador
 
                     SistemaViewModel sistemaViewModel = new SistemaViewModel();
-                    // Reads COD_USUARIO from the SISTEMA table. If there is no such row, GetItem
-                    // may return null and .VALOR would throw.
-                    string codUsuario = sistemaViewModel.GetItem("COD_USUARIO").VALOR;
+                    // Reads COD_USUARIO from the SISTEMA table. If there is no such row, the
+                    // technician is looked up by the stored login below.
+                    string codUsuario = sistemaViewModel.GetItem("COD_USUARIO")?.VALOR;
                     bool Valid = false;
                     if (codUsuario != null)
                     {

@@ -3,8 +3,8 @@ using System;
 namespace SYSALIX.Garsarel.ATeG.Mobile.Models
 {
     /// <summary>
-    /// A reference month. DAT_REFERENCIA is built lazily from the month and year fields when both
-    /// are set.
+    /// A reference month. DAT_REFERENCIA is built from the month and year fields when both are
+    /// set, and built again when either changes.
     /// </summary>
     public class REFERENCIA_DTO
     {
@@ -15,8 +15,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Models
         {
             get
             {
-                if (_datReferencia == null)
+                if (_datReferencia == null || _datReferencia.Value.Month != NU_MES_REFERENCIA || _datReferencia.Value.Year != NU_ANO_REFERENCIA)
                 {
+                    _datReferencia = null;
                     if (NU_MES_REFERENCIA != null)
                     {
                         if (NU_ANO_REFERENCIA != null)
@@ -32,8 +33,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Models
             set
             {
                 _datReferencia = value;
-                NU_MES_REFERENCIA = _datReferencia.Value.Month;
-                NU_ANO_REFERENCIA = _datReferencia.Value.Year;
+                // A null date clears the month and year too.
+                NU_MES_REFERENCIA = _datReferencia?.Month;
+                NU_ANO_REFERENCIA = _datReferencia?.Year;
             }
         }
 

@@ -108,7 +108,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
             if (item.ROWID == System.Guid.Empty) item.ROWID = System.Guid.NewGuid();
 
-            var itemDb = this.GetItemById(item.ROWID);
+            // The status table is checked, not the ticket table.
+            var itemDb = this.database._conexao.Table<SITUACAO_CHAMADO>().Where(a => a.ROWID == item.ROWID).FirstOrDefault();
             if (itemDb != null)
                 return true;
 

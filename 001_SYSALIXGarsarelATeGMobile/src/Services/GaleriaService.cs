@@ -147,8 +147,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
         /// <summary>
         /// Every non-deleted file of the visit gets DAT_SINCRONIZACAO set to the given value, null
-        /// by default, so it is sent again. UptItemAsync then restamps DAT_ALTERACAO with the
-        /// current time, so that is the value finally stored.
+        /// by default, so it is sent again, and DAT_ALTERACAO the given value, the current time
+        /// by default.
         /// </summary>
         public async Task<List<ARQUIVO_VISITA>> LimparSincronizacaoAsync(System.Guid ID, DateTime? dataAlteracao = null, DateTime? dataSincronizacao = null)
         {
@@ -167,7 +167,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 item.DAT_SINCRONIZACAO = dataSincronizacao;
                 item.DAT_ALTERACAO = dataAlteracao;
 
-                await this.UptItemAsync(item);
+                await this.database._conexaoAsync.UpdateAsync(item);
             }
 
             return itens;

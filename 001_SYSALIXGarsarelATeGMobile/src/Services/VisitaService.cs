@@ -90,7 +90,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             // The photos are reset before the visit update; both get the same dataAlteracao.
             await this.galeriaService.LimparSincronizacaoAsync(ID, dataAlteracao, dataSincronizacao);
 
-            this.UptItem(item);
+            // Written as is, so dataAlteracao stays (UptItem would stamp the current time).
+            database._conexao.Update(item);
 
             return item;
 
@@ -100,8 +101,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
         #region GetItemsAsync
         /// <summary>
-        /// Dates are stored as ticks, so the day bounds are tick values; the upper bound 23:59:59
-        /// is exclusive, leaving out the day's last second. ID and forceRefresh are not used.
+        /// Dates are stored as ticks, so the day bounds are tick values; the upper bound is the
+        /// next midnight, exclusive, so the whole day is in. ID and forceRefresh are not used.
         /// </summary>
         public async Task<List<VW_VISITA>> GetItemsAsync(DateTime data, System.Guid? ID = null, bool forceRefresh = false)
         {
@@ -109,7 +110,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 string.Format(@"SELECT V.*, P.DSC_NOME AS DSC_NOME, P.NM_IMOVEL AS NM_IMOVEL 
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P ON P.ROWID = V.COD_PROPRIEDADE WHERE V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) ORDER BY V.NU_ORDEM_VISITA",
                     new DateTime(data.Year, data.Month, data.Day, 0, 0, 0).Ticks,
-                    new DateTime(data.Year, data.Month, data.Day, 23, 59, 59).Ticks));
+                    new DateTime(data.Year, data.Month, data.Day).AddDays(1).Ticks));
 
             return result;
         }
@@ -218,7 +219,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND (V.NU_PERIODO = ? OR V.NU_PERIODO = {2})",
                  new[] {
                      DataVisita.Ticks.ToString(),
-                     new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 23, 59, 59).Ticks.ToString(),
+                     new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks.ToString(),
                      int_tipo.ToString()}), Tipo ?? "");
 
             return query.Count();
@@ -278,7 +279,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
             return database._conexao.Query<VISITA>(string.Format(@"SELECT V.* FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1}",
                  new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 0, 0, 0).Ticks,
-                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 23, 59, 59).Ticks));
+                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks));
         }
         #endregion
 
@@ -287,7 +288,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
             var query = string.Format(@"SELECT V.ROWID FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1}",
                     new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 0, 0, 0).Ticks,
-                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 23, 59, 59).Ticks);
+                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks);
 
             var list = database._conexao.Query<VISITA>(query);
 
@@ -307,7 +308,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
             var query = string.Format(@"SELECT V.DAT_VISITA, V.DAT_CHECKIN, V.DAT_CHECKOUT, V.FLG_COLETA_DADOS FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} ORDER BY V.NU_ORDEM_VISITA",
     new DateTime(dataInicial.Year, dataInicial.Month, dataInicial.Day, 0, 0, 0).Ticks,
-    new DateTime(dataFinal.Year, dataFinal.Month, dataFinal.Day, 23, 59, 59).Ticks);
+    new DateTime(dataFinal.Year, dataFinal.Month, dataFinal.Day).AddDays(1).Ticks);
 
             return await database._conexaoAsync.QueryAsync<VISITA>(query);
         }
@@ -320,7 +321,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND V.NU_ORDEM_VISITA = {2}",
                  new object[] {
                      new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 0, 0, 0).Ticks,
-                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 23, 59, 59).Ticks,
+                    new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks,
                     OrdemVisita}));
 
             if (query.Count > 0)
@@ -374,9 +375,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             var _ordenacao = $"ORDER BY V.DAT_VISITA DESC";
             var _parametros = new List<object>();
 
-            // Equals is called before the null check, so a null keyword throws
-            // NullReferenceException.
-            if (!PalavraChave.Equals("") && PalavraChave != null)
+            // A null or empty keyword lists every first visit.
+            if (PalavraChave != null && !PalavraChave.Equals(""))
             {
                 _where += " AND (P.DSC_NOME LIKE ? OR P.NM_IMOVEL LIKE ? OR P.NM_ATIVIDADE LIKE ?) ";
                 var _filtro = $"%{PalavraChave}%";

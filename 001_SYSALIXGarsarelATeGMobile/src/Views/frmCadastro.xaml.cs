@@ -129,6 +129,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                     if (UserSistema == null)
                     {
                         var authAdd = await AtegWebClient.AddUsuario(txtNome.Text.Trim(), login, password);
+                        if (authAdd == null)
+                            throw new Exception("Falha ao realizar o cadastro.");
 
                         if (authAdd == null || !authAdd.Success)
                         {
@@ -141,6 +143,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                         }
 
                         var auth = await AtegWebClient.Login(login, password);
+                        if (auth == null)
+                            throw new Exception("Falha ao realizar o login.");
 
                         if (auth == null || !auth.Success)
                         {

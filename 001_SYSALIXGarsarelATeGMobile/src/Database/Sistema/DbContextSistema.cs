@@ -103,9 +103,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database.Sistema
 
         public bool DeleteItem(string chave)
         {
-            // The stored row is looked up first, so Delete receives the persisted instance.
+            // The stored row is looked up first, so Delete receives the persisted instance; a key
+            // that is not stored leaves nothing to delete.
             var item = this.GetItem(chave);
-            _conexao.Delete(item);
+            if (item != null)
+                _conexao.Delete(item);
             return true;
         }
         #endregion

@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -58,8 +59,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
 
         /// <summary>
         /// Loads every ticket into Items. When the ticket store is empty it first seeds statuses,
-        /// subjects, ticket types and demo tickets, then reads the store again. Any exception is
-        /// swallowed, leaving Items as far as it got, and IsBusy is always reset on exit.
+        /// subjects, ticket types and demo tickets, then reads the store again. An exception is
+        /// shown, leaving Items as far as it got with its count, and IsBusy is always reset on exit.
         /// </summary>
         public async Task ListarTodos()
         {
@@ -238,8 +239,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
                 // matches what is shown.
                 SetQtdTotalItens();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {
@@ -283,8 +287,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
                     await ListarTodos();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {

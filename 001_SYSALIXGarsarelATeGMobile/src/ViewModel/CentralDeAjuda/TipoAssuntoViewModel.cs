@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -54,8 +55,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
         }
 
         /// <summary>
-        /// Any exception is swallowed. The list may then be empty or part-filled, with the count
-        /// message left over from the last load.
+        /// An exception is shown to the user. The list may then be empty or part-filled, with the
+        /// count message of what it holds.
         /// </summary>
         public async Task ListarTodos()
         {
@@ -68,8 +69,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
 
                 SetQtdTotalItens();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {
@@ -109,8 +113,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
                     await ListarTodos();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {

@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -54,7 +55,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
         }
 
         /// <summary>
-        /// Exceptions are swallowed and IsBusy is reset on every exit, including when Pesquisa
+        /// Exceptions are shown to the user and IsBusy is reset on every exit, including when Pesquisa
         /// calls this method.
         /// </summary>
         public async Task ListarTodos()
@@ -68,8 +69,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
 
                 SetQtdTotalItens();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {
@@ -108,8 +112,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
                     await ListarTodos();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {

@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
 using System;
@@ -79,8 +80,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                IsPnlVisible = Recomendacoes.Count == 0;
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {

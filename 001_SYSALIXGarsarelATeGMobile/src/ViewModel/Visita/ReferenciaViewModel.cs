@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -51,8 +52,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {
@@ -95,8 +99,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The count matches what is left in the list, and the failure is shown.
+                SetQtdTotalItens();
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {

@@ -1,3 +1,4 @@
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
 using SYSALIX.Garsarel.ATeG.Mobile.Customs;
 using SYSALIX.Garsarel.ATeG.Mobile.Models;
 using SYSALIX.Garsarel.ATeG.Mobile.Services;
@@ -22,6 +23,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
         public CalendarEventCollection CalendarInlineEvents { get; set; } = new CalendarEventCollection();
         private bool isLista;
         private bool isImage;
+        private int pedidoCalendario;
 
         public bool IsLista
         {
@@ -56,10 +58,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             Visitas = new ObservableCollection<VW_VISITA>();
             ListarTodosCommand = new Command(async () => await ListarTodos(DATA_VISITA));
 
-            AdicionarItens();
-
+            // The list is the default; AdicionarItens switches to the image when there are no visits.
             IsLista = true;
             IsImage = false;
+
+            AdicionarItens();
         }
 
         /// <summary>
@@ -91,18 +94,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
                     Visitas.Add(item);
                 }
 
-                // Empty day switches to the image, but a later non-empty load does not switch back
-                // to the list.
-                if (_list.Count == 0)
-                {
-                    IsLista = false;
-                    IsImage = true;
-                }
+                // Empty day switches to the image, and a later non-empty load switches back to the
+                // list.
+                IsLista = _list.Count != 0;
+                IsImage = _list.Count == 0;
 
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ToastMessage.DangerAlert(ex.Message);
             }
             finally
             {
@@ -137,26 +138,37 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
         }
 
         /// <summary>
-        /// async void: the calendar is cleared at once and filled when the query returns, so
-        /// overlapping calls can add events from both months.
+        /// async void: the calendar is cleared and filled when the query returns, and only by the
+        /// latest call, so overlapping calls leave the marks of the last month asked for. A failure
+        /// is shown to the user.
         /// </summary>
         public async void AddItemToCalendar(DateTime dataInicial, DateTime dataFinal)
         {
-            CalendarInlineEvents.Clear();
-            List<VISITA> ret = await serVisita.GetItemsByMonth(dataInicial, dataFinal);
+            try
+            {
+                int pedido = ++pedidoCalendario;
+                List<VISITA> ret = await serVisita.GetItemsByMonth(dataInicial, dataFinal);
+                if (pedido != pedidoCalendario)
+                    return;
 
-            foreach (var item in ret) 
-            { 
-                var color = getColorVisita(item);
-
-                var eventInfo = new CalendarInlineEvent 
+                CalendarInlineEvents.Clear();
+                foreach (var item in ret) 
                 { 
-                    StartTime=item.DAT_VISITA, 
-                    EndTime=item.DAT_VISITA, 
-                    Color = color 
-                };
+                    var color = getColorVisita(item);
 
-                CalendarInlineEvents.Add(eventInfo);
+                    var eventInfo = new CalendarInlineEvent 
+                    { 
+                        StartTime=item.DAT_VISITA, 
+                        EndTime=item.DAT_VISITA, 
+                        Color = color 
+                    };
+
+                    CalendarInlineEvents.Add(eventInfo);
+                }
+            }
+            catch (Exception ex)
+            {
+                ToastMessage.DangerAlert(ex.Message);
             }
         }
 

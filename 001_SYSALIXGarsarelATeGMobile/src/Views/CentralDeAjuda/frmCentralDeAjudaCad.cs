@@ -79,7 +79,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda
 
         }
 
-        private void btnTipoChamado_Tapped(object sender, EventArgs e)
+        private async void btnTipoChamado_Tapped(object sender, EventArgs e)
         {
             try
             {
@@ -92,19 +92,18 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda
                     // subscription; picking an item calls TipoChamadoSelecionado with the chosen
                     // type.
                     Pagina.ItemSelecionado += TipoChamadoSelecionado;
-                    // PushAsync is not awaited, so the loading dialog is disposed as soon as the
-                    // push starts, not when the list page appears; a push failure after that point
-                    // is not caught here.
-                    Navigation.PushAsync(Pagina);
+                    // PushAsync is awaited, so the loading dialog stays until the list page is
+                    // pushed, and a push failure is caught here.
+                    await Navigation.PushAsync(Pagina);
                 }
             }
             catch (Exception e1)
             {
-                DisplayAlert("Error...", e1.Message, "OK");
+                await DisplayAlert("Error...", e1.Message, "OK");
             }
         }
 
-        private void btnTipoAssunto_Tapped(object sender, EventArgs e)
+        private async void btnTipoAssunto_Tapped(object sender, EventArgs e)
         {
             try
             {
@@ -112,12 +111,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda
                 {
                     Views.Modals.frmListaTipoAssunto Pagina = new Views.Modals.frmListaTipoAssunto(RegistroTipoAssunto);
                     Pagina.ItemSelecionado += TipoAssuntoSelecionado;
-                    Navigation.PushAsync(Pagina);
+                    await Navigation.PushAsync(Pagina);
                 }
             }
             catch (Exception e1)
             {
-                DisplayAlert("Error...", e1.Message, "OK");
+                await DisplayAlert("Error...", e1.Message, "OK");
             }
         }
 

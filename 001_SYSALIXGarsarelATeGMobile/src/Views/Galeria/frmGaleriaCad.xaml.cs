@@ -145,7 +145,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
             }
 			catch (Exception ex)
 			{
-                ex.ToString();
+                await this.DisplayAlert("Ooops...", ex.Message, "OK");
 			}
         }
 
@@ -184,7 +184,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
             }
 			catch (Exception ex)
 			{
-                ex.ToString();
+                await this.DisplayAlert("Ooops...", ex.Message, "OK");
 			}
         }
 

@@ -311,8 +311,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
                     // temporary cropped file is deleted only after AddImagem has awaited.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await AddImagem(imageFile, _position, newArquive);
-                        ToastMessage.SuccessAlert("Foto salva com Sucesso!");
+                        // AddImagem has already alerted when it returns null.
+                        if (await AddImagem(imageFile, _position, newArquive) != null)
+                            ToastMessage.SuccessAlert("Foto salva com Sucesso!");
                         File.Delete(imageFile);
                     });
                 }

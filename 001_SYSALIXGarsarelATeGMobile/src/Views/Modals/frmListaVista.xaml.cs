@@ -236,8 +236,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Modals
                 {
                     if (e.OldIndex != e.NewIndex)
                     {
-                        // A drop released outside the list's bounds is not saved, but the list is
-                        // still reloaded below so the row snaps back to the stored order.
+                        // A drop released outside the list's bounds is not saved nor reported, but the
+                        // list is still reloaded below so the row snaps back to the stored order.
                         if (ListaVisitas.Bounds.Contains(position))
                         {
                             var item = e.ItemData as VISITA;
@@ -257,11 +257,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Modals
 
                             var visitaService = new VisitaService();
                             visitaService.UptAndAdjustVisitOrder(item.ROWID, OldValue, NewValue);
+
+                            ToastMessage.SuccessAlert("Atualizado com Sucesso!");
                         }
                         //Atualiza a lista após mudar sua posição.
                         viewModel.ListarTodosCommand.Execute(null);
-
-                        ToastMessage.SuccessAlert("Atualizado com Sucesso!");
                     }
                 }
             }

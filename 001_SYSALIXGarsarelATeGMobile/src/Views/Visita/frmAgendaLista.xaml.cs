@@ -182,8 +182,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    await this.DisplayAlert("Ooops!", ex.Message, "OK");
                 }
         }
 

@@ -251,9 +251,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                 else
                     await this.DisplayAlert("Ooops...", "Código lido não corresponde a Propriedade!", "OK");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return;
+                await this.DisplayAlert("Error...", ex.Message, "OK");
             }
             finally
             {
@@ -321,7 +321,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         /// <summary>
         /// _classificacao 1 means check-in and any other value means check-out. The method returns
         /// false when the user cancels the camera. Any failure is rethrown with a message naming
-        /// the check, and the scan handlers show or swallow that exception.
+        /// the check, and the scan handlers show that exception.
         /// </summary>
         async Task<Boolean> _takePhotoCheck(int _classificacao)
         {

@@ -499,6 +499,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                 if (viewModel != null)
                 {
                     List<int> ordemVisitas = viewModel.getOrdensVisita(cboData.Date);
+                    // Back on the edited visit's own date, its own slot is offered again, as in
+                    // _checkOrdemVisita, and chosen.
+                    bool _diaDaVisita = Editando && Visita.NU_ORDEM_VISITA.HasValue && Visita.DAT_VISITA.Date == cboData.Date.Date;
+                    if (_diaDaVisita)
+                    {
+                        ordemVisitas.Add(Visita.NU_ORDEM_VISITA.Value);
+                        ordemVisitas.Sort();
+                    }
 
                     // An empty list means all four slots of the new date are taken, so saving and
                     // farm selection are blocked until a date with space is picked.
@@ -507,6 +515,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                     {
                         foreach (int _ordem in ordemVisitas) cboOrdemDaVisita.Items.Add(_ordem.ToString() + "ª Visita");
                         cboOrdemDaVisita.SelectedIndex = 0;
+                        if (_diaDaVisita) _selectedOrdemVisita();
 
                         _liberaLimiteVisitas();
                     }

@@ -14,6 +14,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
     {
         private async void btnRegistroProdutor_Tapped(object sender, EventArgs e)
         {
+            bool scannerPendente = false;
             try
             {
                 using (UserDialogs.Instance.Loading(""))
@@ -53,7 +54,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                             // This guard stops a second tap from opening a second scanner while a
                             // push is still pending.
                             if (IsScanning)
+                            {
+                                scannerPendente = true;
                                 return;
+                            }
 
                             IsScanning = true;
 
@@ -77,8 +81,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
             {
                 // This finally runs once the modal push completes, not when the scanner closes.
                 // IsScanning is cleared right after the scanner opens, and QrCodeView_Disappearing
-                // clears it again later.
-                IsScanning = false;
+                // clears it again later. A tap turned away by the guard leaves it to the pending push.
+                if (!scannerPendente)
+                    IsScanning = false;
             }
         }
 
@@ -280,7 +285,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                     await Navigation.PopAsync();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Ooops...", ex.Message, "OK");
+            }
         }
 
         private void _painelAviso(bool visible = false, string text = "", string color = "#FF0000", bool clicable = false)

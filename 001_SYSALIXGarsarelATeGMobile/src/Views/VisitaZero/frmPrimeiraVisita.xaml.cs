@@ -233,8 +233,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                     await DisplayAlert("Ooops...", "Não foi possivel localizar a sua posição!\nVerifique se a Localização está ativada e tente novamente!", "OK");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error...", ex.Message, "OK");
             }
             finally
             {
@@ -244,7 +245,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
 
         /// <summary>
         /// Mirrors checkInReaded for the check-out, but writes to Registro and saves it only when a
-        /// VISITA is being edited. Errors are shown to the user instead of ignored.
+        /// VISITA is being edited. Errors are shown to the user, as in the check-in.
         /// </summary>
         private async void checkOutReaded()
         {

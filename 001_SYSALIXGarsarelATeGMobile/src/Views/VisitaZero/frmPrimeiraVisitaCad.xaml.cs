@@ -531,6 +531,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 if (viewModel != null)
                 {
                     var ordemVisita = viewModel.getOrdensVisita(this.cboData.Date);
+                    // Back on the edited visit's own day, its own order is offered again, as in
+                    // _checkOrdemVisita, and chosen.
+                    bool diaDaVisita = Editando && Visita.NU_ORDEM_VISITA != null && Visita.DAT_VISITA.Date == cboData.Date.Date;
+                    if (diaDaVisita)
+                    {
+                        ordemVisita.Add(Visita.NU_ORDEM_VISITA.Value);
+                        ordemVisita.Sort();
+                    }
 
                     if (ordemVisita.Count == 0)
                     {
@@ -542,6 +550,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                             cboOrdemDaVisita.Items.Add(ordem + "ª Visita");
 
                         cboOrdemDaVisita.SelectedIndex = 0;
+                        if (diaDaVisita)
+                            _selectedOrdemVisita();
 
                         _liberaLimiteVisitas();
                     }
