@@ -15,7 +15,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
 {
     public partial class frmVisita : ContentPage
     {
-        #region Esvento Botonew
+        #region Eventos dos botões
 
         private async void btnMaps_Tapped(object sender, EventArgs e)
         {
