@@ -107,8 +107,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// <returns></returns>
         public async Task<List<MUNICIPIO>> GetItemsAsync(string PalavraChave = "")
         {
-            List<MUNICIPIO> items = new List<MUNICIPIO>();
-
             // The names are returned upper-cased under their original column names, and ORDER BY
             // sorts by the upper-cased NOM_MUNICIPIO.
             string sqlSelect = "SELECT COD_MUNICIPIO, UPPER(NOM_MUNICIPIO) NOM_MUNICIPIO, SIGLA_UF, UPPER(NOME_UF) NOME_UF FROM MUNICIPIO ";
@@ -126,9 +124,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 parametros.AddRange(new object[] { filtro, filtro, filtro });
             }
 
-            items = await this.database._conexaoAsync.QueryAsync<MUNICIPIO>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
+            return await this.database._conexaoAsync.QueryAsync<MUNICIPIO>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
 
-            return items;
         }
     }
 }

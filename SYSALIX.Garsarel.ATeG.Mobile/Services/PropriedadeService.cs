@@ -67,8 +67,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// <returns></returns>
         public async Task<List<PROPRIEDADE>> GetItemsAsync(string PalavraChave = "", bool primeiraVisita = false, bool todasPropriedades = false)
         {
-            List<PROPRIEDADE> items = new List<PROPRIEDADE>();
-
             string sqlSelect = "SELECT P.* " +
                                "FROM PROPRIEDADE AS P ";
             // Keeps properties with no end date or with DAT_TERMINO on or after today. SQLite's
@@ -104,9 +102,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
 
 
-            items = await this.database._conexaoAsync.QueryAsync<PROPRIEDADE>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
+            return await this.database._conexaoAsync.QueryAsync<PROPRIEDADE>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
 
-            return items;
         }
 
         /// <summary>
@@ -236,16 +233,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
             // Every property is loaded and its code rebuilt row by row, so the cost grows with the
             // table size.
-            List<PROPRIEDADE> lProp = await database._conexaoAsync.Table<PROPRIEDADE>().ToListAsync();
+            List<PROPRIEDADE> propriedades = await database._conexaoAsync.Table<PROPRIEDADE>().ToListAsync();
 
-            foreach (PROPRIEDADE lPA in lProp)
+            foreach (PROPRIEDADE propriedade in propriedades)
             {
                 // Each Guid is passed through ComponentsFunctions.Reverse and has its dashes
                 // removed. The three parts are joined in the order property, producer, project and
                 // then upper-cased.
-                string PropriedadeString = ComponentsFunctions.Reverse(lPA.ROWID.ToString()).Replace("-", "");
-                string ProditorString = ComponentsFunctions.Reverse(lPA.COD_PRODUTOR.ToString()).Replace("-", "");
-                string ProjetoString = ComponentsFunctions.Reverse(lPA.COD_PROJETO.ToString()).Replace("-", "");
+                string PropriedadeString = ComponentsFunctions.Reverse(propriedade.ROWID.ToString()).Replace("-", "");
+                string ProditorString = ComponentsFunctions.Reverse(propriedade.COD_PRODUTOR.ToString()).Replace("-", "");
+                string ProjetoString = ComponentsFunctions.Reverse(propriedade.COD_PROJETO.ToString()).Replace("-", "");
 
                 string qrCodeStr = (PropriedadeString + ProditorString + ProjetoString).ToUpper();
 
@@ -253,7 +250,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 // upper-case. Null is returned when no property matches.
                 if (qrCode.Equals(qrCodeStr))
                 {
-                    return lPA;
+                    return propriedade;
                 }
             }
             return null;

@@ -81,8 +81,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                     // returned.
                     if (exists)
                     {
-                        string retorno = Convert.ToBase64String(File.ReadAllBytes(arquivo.DSC_PATH));
-                        arquivo.BASE64 = retorno;
+                        arquivo.BASE64 = Convert.ToBase64String(File.ReadAllBytes(arquivo.DSC_PATH));
                     }
                 }
             }
@@ -160,9 +159,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public int RetornaTotalItensNaoSicronizacao()
         {
-            int count = 0;
-
-            count =
+            return
                 database._conexao.Query<VISITA>(string.Format("SELECT " +
                     "ROWID " +
                     "FROM VISITA " +
@@ -220,8 +217,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                         "DAT_SINCRONIZACAO IS NULL" +
                    ""
                    )).Count;
-
-            return count;
         }
 
         /// <summary>
@@ -234,28 +229,23 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             {
                 if ("VISITA".Equals(tabela))
                 {
-                    var atualiza = database._conexao.Table<VISITA>().Max(m => m.DAT_SINCRONIZACAO);
-                    return atualiza is null ? (DateTimeOffset?)null : (DateTimeOffset)atualiza;
+                    return database._conexao.Table<VISITA>().Max(m => m.DAT_SINCRONIZACAO);
                 }
                 else if ("PROPRIEDADE".Equals(tabela))
                 {
-                    var atualiza = database._conexao.Table<PROPRIEDADE>().Max(m => m.DAT_SINCRONIZACAO);
-                    return atualiza is null ? (DateTimeOffset?)null : (DateTimeOffset)atualiza;
+                    return database._conexao.Table<PROPRIEDADE>().Max(m => m.DAT_SINCRONIZACAO);
                 }
                 else if ("ARQUIVO_VISITA".Equals(tabela))
                 {
-                    var atualiza = database._conexao.Table<ARQUIVO_VISITA>().Max(m => m.DAT_SINCRONIZACAO);
-                    return atualiza is null ? (DateTimeOffset?)null : (DateTimeOffset)atualiza;
+                    return database._conexao.Table<ARQUIVO_VISITA>().Max(m => m.DAT_SINCRONIZACAO);
                 }
                 else if ("REL_VISITA_RECOMENDACAO".Equals(tabela))
                 {
-                    var atualiza = database._conexao.Table<REL_VISITA_RECOMENDACAO>().Max(m => m.DAT_SINCRONIZACAO);
-                    return atualiza is null ? (DateTimeOffset?)null : (DateTimeOffset)atualiza;
+                    return database._conexao.Table<REL_VISITA_RECOMENDACAO>().Max(m => m.DAT_SINCRONIZACAO);
                 }
                 else if ("VISITA_ZERO".Equals(tabela))
                 {
-                    var atualiza = database._conexao.Table<VISITA_ZERO>().Max(m => m.DAT_SINCRONIZACAO);
-                    return atualiza is null ? (DateTimeOffset?)null : (DateTimeOffset)atualiza;
+                    return database._conexao.Table<VISITA_ZERO>().Max(m => m.DAT_SINCRONIZACAO);
                 }
             }
             catch (Exception)

@@ -43,10 +43,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public bool DeleteItem(string chave)
         {
-            SISTEMA dsItem = this.GetItem(chave);
-            if(dsItem != null)
+            SISTEMA itemDb = this.GetItem(chave);
+            if(itemDb != null)
             {
-                database._conexao.Delete(dsItem);
+                database._conexao.Delete(itemDb);
+
             }
             return true;
         }

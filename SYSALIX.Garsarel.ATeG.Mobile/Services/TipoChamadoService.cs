@@ -61,18 +61,17 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         {
 
             var result = new List<TIPO_CHAMADO>();
+            if (PalavraChave == "" || PalavraChave == null)
             {
-                if (PalavraChave == "" || PalavraChave == null)
-                {
-                    result = await database._conexaoAsync.QueryAsync<TIPO_CHAMADO>(string.Format("SELECT * FROM TIPO_CHAMADO ORDER BY DSC_TIPO_CHAMADO"));
-                }
-                else
-                {
-                    result = await database._conexaoAsync.QueryAsync<TIPO_CHAMADO>("SELECT * FROM TIPO_CHAMADO WHERE DSC_TIPO_CHAMADO LIKE ? ORDER BY DSC_TIPO_CHAMADO", $"%{PalavraChave}%");
-                }
-
+                result = await database._conexaoAsync.QueryAsync<TIPO_CHAMADO>(string.Format("SELECT * FROM TIPO_CHAMADO ORDER BY DSC_TIPO_CHAMADO"));
             }
+            else
+            {
+                result = await database._conexaoAsync.QueryAsync<TIPO_CHAMADO>("SELECT * FROM TIPO_CHAMADO WHERE DSC_TIPO_CHAMADO LIKE ? ORDER BY DSC_TIPO_CHAMADO", $"%{PalavraChave}%");
+            }
+
             return result;
+
         }
 
         /// <summary>

@@ -106,13 +106,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public async Task<List<VW_VISITA>> GetItemsAsync(DateTime data, System.Guid? ID = null, bool forceRefresh = false)
         {
-            var result = await database._conexaoAsync.QueryAsync<VW_VISITA>(
+            return await database._conexaoAsync.QueryAsync<VW_VISITA>(
                 string.Format(@"SELECT V.*, P.DSC_NOME AS DSC_NOME, P.NM_IMOVEL AS NM_IMOVEL 
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P ON P.ROWID = V.COD_PROPRIEDADE WHERE V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) ORDER BY V.NU_ORDEM_VISITA",
                     new DateTime(data.Year, data.Month, data.Day, 0, 0, 0).Ticks,
                     new DateTime(data.Year, data.Month, data.Day).AddDays(1).Ticks));
-
-            return result;
         }
         #endregion
 
@@ -195,7 +193,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public async Task<int> ResultTotalItens(System.Guid? ID = null)
         {
-            return await Task.FromResult(await database._conexaoAsync.Table<VISITA>().CountAsync());
+            return await database._conexaoAsync.Table<VISITA>().CountAsync();
         }
         #endregion
 
@@ -215,14 +213,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
             // The lower bound is DataVisita's ticks as passed, not midnight, so a time part on
             // DataVisita narrows the window.
-            var query = database._conexao.Query<VISITA>(string.Format(@"SELECT V.ROWID
+            var visitas = database._conexao.Query<VISITA>(string.Format(@"SELECT V.ROWID
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND (V.NU_PERIODO = ? OR V.NU_PERIODO = {2})",
                  new[] {
                      DataVisita.Ticks.ToString(),
                      new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks.ToString(),
                      int_tipo.ToString()}), Tipo ?? "");
 
-            return query.Count();
+            return visitas.Count();
         }
 
         #endregion
@@ -243,29 +241,29 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             if (oldOrdemVisita == item.NU_ORDEM_VISITA)
                 return;
 
-            var DiaVisita = this.GetItemsByData(item.DAT_VISITA);
+            var visitasDoDia = this.GetItemsByData(item.DAT_VISITA);
             var foundOrdemVisita = false;
             var _newPosition = item.NU_ORDEM_VISITA.Value;
 
-            if (DiaVisita.Find(v => v.NU_ORDEM_VISITA == _newPosition && v.ROWID != item.ROWID) != null)
+            if (visitasDoDia.Find(v => v.NU_ORDEM_VISITA == _newPosition && v.ROWID != item.ROWID) != null)
                 foundOrdemVisita = true;
 
             // If no other visit holds the target position, only the moved item is saved.
             if (foundOrdemVisita)
             {
-                foreach (var visitas in DiaVisita)
+                foreach (var visitaDoDia in visitasDoDia)
                 {
-                    if (visitas.ROWID != item.ROWID)
+                    if (visitaDoDia.ROWID != item.ROWID)
                     {
-                        if (oldOrdemVisita < _newPosition && (visitas.NU_ORDEM_VISITA == _newPosition || oldOrdemVisita < visitas.NU_ORDEM_VISITA && visitas.NU_ORDEM_VISITA < _newPosition))
-                            visitas.NU_ORDEM_VISITA = visitas.NU_ORDEM_VISITA - 1;
+                        if (oldOrdemVisita < _newPosition && (visitaDoDia.NU_ORDEM_VISITA == _newPosition || oldOrdemVisita < visitaDoDia.NU_ORDEM_VISITA && visitaDoDia.NU_ORDEM_VISITA < _newPosition))
+                            visitaDoDia.NU_ORDEM_VISITA = visitaDoDia.NU_ORDEM_VISITA - 1;
 
-                        else if (oldOrdemVisita > _newPosition && (visitas.NU_ORDEM_VISITA == _newPosition || oldOrdemVisita > visitas.NU_ORDEM_VISITA && visitas.NU_ORDEM_VISITA > _newPosition))
-                            visitas.NU_ORDEM_VISITA = visitas.NU_ORDEM_VISITA + 1;
+                        else if (oldOrdemVisita > _newPosition && (visitaDoDia.NU_ORDEM_VISITA == _newPosition || oldOrdemVisita > visitaDoDia.NU_ORDEM_VISITA && visitaDoDia.NU_ORDEM_VISITA > _newPosition))
+                            visitaDoDia.NU_ORDEM_VISITA = visitaDoDia.NU_ORDEM_VISITA + 1;
 
                         // Every other visit of the day is saved, shifted or not, which also
                         // refreshes its DAT_ALTERACAO.
-                        this.UptItem(visitas);
+                        this.UptItem(visitaDoDia);
                     }
                 }
             }
@@ -317,14 +315,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         #region CheckOrdenVisita
         public bool CheckOrdenVisita(DateTime DataVisita, int OrdemVisita)
         {
-            var query = database._conexao.Query<VISITA>(string.Format(@"SELECT V.ROWID
+            var visitas = database._conexao.Query<VISITA>(string.Format(@"SELECT V.ROWID
    FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE WHERE ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL AND V.DAT_VISITA >= {0} AND V.DAT_VISITA < {1} AND V.NU_ORDEM_VISITA = {2}",
                  new object[] {
                      new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day, 0, 0, 0).Ticks,
                     new DateTime(DataVisita.Year, DataVisita.Month, DataVisita.Day).AddDays(1).Ticks,
                     OrdemVisita}));
 
-            if (query.Count > 0)
+            if (visitas.Count > 0)
                 return true;
 
             return false;
@@ -368,8 +366,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         #region GetItemsPrimeiraVisita
         public async Task<List<VW_VISITA>> GetItemsPrimeiraVisitaAsync(string PalavraChave = "")
         {
-            List<VW_VISITA> result = new List<VW_VISITA>();
-
             var _query = @"SELECT V.*, P.DSC_NOME, P.NM_IMOVEL FROM VISITA AS V INNER JOIN PROPRIEDADE AS P on P.ROWID = V.COD_PROPRIEDADE ";
             var _where = @"WHERE V.FLG_PRIMEIRA_VISITA = 1 AND ( P.DAT_TERMINO is null OR P.DAT_TERMINO > date('now')) AND V.DAT_EXCLUSAO IS NULL ";
             var _ordenacao = $"ORDER BY V.DAT_VISITA DESC";
@@ -383,10 +379,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 _parametros.AddRange(new object[] { _filtro, _filtro, _filtro });
             }
 
-            var _result = await database._conexaoAsync.QueryAsync<VW_VISITA>(
+            return await database._conexaoAsync.QueryAsync<VW_VISITA>(
                 string.Concat(_query, _where, _ordenacao), _parametros.ToArray());
 
-            return _result;
         }
         #endregion
     }

@@ -58,13 +58,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
         #region DltItem
         /// <summary>
-        /// Throws if the row is not in the database, since dataBD is then null.
+        /// Throws if the row is not in the database, since itemDb is then null.
         /// </summary>
         public bool DltItem(VISITA_ZERO item)
         {
-            var dataBD = GetItemById(item.ROWID);
+            var itemDb = GetItemById(item.ROWID);
 
-            if (!dataBD.DAT_SINCRONIZACAO.HasValue)
+            if (!itemDb.DAT_SINCRONIZACAO.HasValue)
                 database._conexao.Delete(item);
 
             else
@@ -85,14 +85,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public void AddOrUpdate(VISITA_ZERO item)
         {
-            var _item = GetItemById(item.ROWID);
+            var itemDb = GetItemById(item.ROWID);
 
-            if (_item != null)
+            if (itemDb != null)
             {
-                item.DAT_CHECKIN = item.DAT_CHECKIN;
-
-                item.NU_LAT_CHECKIN = !item.NU_LAT_CHECKIN.HasValue ? _item.NU_LAT_CHECKIN : item.NU_LAT_CHECKIN;
-                item.NU_LNG_CHECKIN = !item.NU_LNG_CHECKIN.HasValue ? _item.NU_LNG_CHECKIN : item.NU_LNG_CHECKIN;
+                item.NU_LAT_CHECKIN = !item.NU_LAT_CHECKIN.HasValue ? itemDb.NU_LAT_CHECKIN : item.NU_LAT_CHECKIN;
+                item.NU_LNG_CHECKIN = !item.NU_LNG_CHECKIN.HasValue ? itemDb.NU_LNG_CHECKIN : item.NU_LNG_CHECKIN;
 
                 database._conexao.Update(item);
                 return;
@@ -102,7 +100,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         }
         #endregion
 
-        #region GetItemsAsync
+        #region GetVisitasZeroWithoutVisitaAsync
         /// <summary>
         /// Lists live first visits not yet linked to a visit, newest check-in first. Any non-empty
         /// keyword returns an empty list, and a null keyword throws.
@@ -133,7 +131,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         /// </summary>
         public async Task<int> ResultTotalItens()
         {
-            return await Task.FromResult(await database._conexaoAsync.Table<VISITA_ZERO>().CountAsync());
+            return await database._conexaoAsync.Table<VISITA_ZERO>().CountAsync();
+
         }
         #endregion
     }
