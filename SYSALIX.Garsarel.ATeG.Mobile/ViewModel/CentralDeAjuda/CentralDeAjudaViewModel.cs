@@ -73,7 +73,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
                 // tickets gets them added again.
                 if(items.Count == 0)
                 {
-                    #region REGISTRDO O TIPO DE SITUACAO CHAMADO
+                    #region REGISTRO INICIAL DE SITUACAO DE CHAMADO
                     TipoChamadoService serTipoChamado = new TipoChamadoService();
                     TipoAssuntoChamadoService serTipoAssuntoChamado = new TipoAssuntoChamadoService();
 

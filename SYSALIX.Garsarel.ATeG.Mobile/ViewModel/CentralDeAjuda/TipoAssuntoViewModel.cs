@@ -49,9 +49,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
             SearchCommand = new Command(async () => await Pesquisa());
         }
 
-        public TIPO_ASSUNTO_CHAMADO getTipoChamado(Guid cod_propriedade)
+        public TIPO_ASSUNTO_CHAMADO getTipoAssunto(Guid rowid)
         {
-            return serTiposAssunto.GetItemById(cod_propriedade);
+            return serTiposAssunto.GetItemById(rowid);
         }
 
         /// <summary>

@@ -49,9 +49,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda
             SearchCommand = new Command(async () => await Pesquisa());
         }
 
-        public TIPO_CHAMADO getTipoChamado(Guid cod_propriedade)
+        public TIPO_CHAMADO getTipoChamado(Guid rowid)
         {
-            return serTiposChamado.GetItemById(cod_propriedade);
+            return serTiposChamado.GetItemById(rowid);
         }
 
         /// <summary>

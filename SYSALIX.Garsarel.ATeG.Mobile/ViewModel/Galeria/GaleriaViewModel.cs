@@ -71,9 +71,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Galeria
             try
             {
                 Galerias.Clear();
-                var _list = await serGaleria.GetItemsAsync(Registro.ROWID);
+                var arquivos = await serGaleria.GetItemsAsync(Registro.ROWID);
 
-                foreach (var item in _list)
+                foreach (var item in arquivos)
                 {
                     bool temImagem = !string.IsNullOrEmpty(item.BASE64);
 

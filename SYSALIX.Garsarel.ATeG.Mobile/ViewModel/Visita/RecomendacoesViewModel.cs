@@ -32,7 +32,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             }
         }
 
-        private SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.Global @global = SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.Global.Instance();
+        private Global global = Global.Instance();
+
 
         public RecomendacoesViewModel()
         {
@@ -61,11 +62,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             try
             {
                 Recomendacoes.Clear();
-                var _list = await serRecomendacao.GetItemsAsync(Registro.COD_PROPRIEDADE, false);
+                var recomendacoesPropriedade = await serRecomendacao.GetItemsAsync(Registro.COD_PROPRIEDADE, false);
                 
                 // No rows shows the empty panel and leaves the collection cleared; any rows hide
                 // it.
-                if (_list.Count == 0)
+                if (recomendacoesPropriedade.Count == 0)
                 {
                     IsPnlVisible = true;
                     return;
@@ -73,7 +74,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
                 else
                     IsPnlVisible = false;
 
-                foreach (var item in _list)
+                foreach (var item in recomendacoesPropriedade)
                 {
                     Recomendacoes.Add(item);
                 }

@@ -43,8 +43,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             try
             {
                 Referencias.Clear();
-                List<REFERENCIA_DTO> _list = ListaReferenciasPropriedade(COD_PROPRIEDADE);
-                foreach (var item in _list)
+                List<REFERENCIA_DTO> referenciasPropriedade = ListaReferenciasPropriedade(COD_PROPRIEDADE);
+                foreach (var item in referenciasPropriedade)
                 {
                     Referencias.Add(item);
                 }
@@ -78,10 +78,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
                 if (_keyword.Length >= 1 && _keyword != "*")
                 {
-                    List<REFERENCIA_DTO> _list = ListaReferenciasPropriedade(_CodPropriedade);
+                    List<REFERENCIA_DTO> referenciasPropriedade = ListaReferenciasPropriedade(_CodPropriedade);
                     // Contains is ordinal and case-sensitive, so "mar" does not match a label with
                     // "Mar".
-                    foreach (var item in _list.Where(row => row.LABEL.Contains(_keyword)))
+                    foreach (var item in referenciasPropriedade.Where(row => row.LABEL.Contains(_keyword)))
                         Referencias.Add(item);
 
                     SetQtdTotalItens();
@@ -146,12 +146,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             // months that already have a visit.
             if (!_VisitaRetorno)
             {
-                // Despite the name this is the first day of the current month; e.g. today
-                // 15/06/2024 gives 01/06/2024, start 01/06/2023, end 01/09/2024.
-                DateTime inicioDoAno = new DateTime(Utils.DateTimeNow().Date.Year, Utils.DateTimeNow().Date.Month, 1);
-                DateTime start = inicioDoAno.AddMonths(-12);
-                DateTime end = inicioDoAno.AddMonths(3);
-                var and = retVisitas.AsEnumerable();
+                // First day of the current month; e.g. today 15/06/2024 gives 01/06/2024,
+                // start 01/06/2023, end 01/09/2024.
+                DateTime inicioDoMes = new DateTime(Utils.DateTimeNow().Date.Year, Utils.DateTimeNow().Date.Month, 1);
+                DateTime start = inicioDoMes.AddMonths(-12);
+                DateTime end = inicioDoMes.AddMonths(3);
+                var referenciasComVisita = retVisitas.AsEnumerable();
 
                 // Range(0, 16) yields start through start+15 months, and TakeWhile cuts at end
                 // (start+15), so all 16 months from 12 back to 3 ahead are offered unless already
@@ -161,7 +161,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
                         .Select(a => start.AddMonths(a))
                         .TakeWhile(a => a <= end)
                         .Select(a => new REFERENCIA_DTO { DAT_REFERENCIA = a })
-                        .Where(w => and.All(w1 => w1.DAT_REFERENCIA != w.DAT_REFERENCIA))
+                        .Where(w => referenciasComVisita.All(w1 => w1.DAT_REFERENCIA != w.DAT_REFERENCIA))
+
                         .OrderByDescending(o => o.DAT_REFERENCIA));
 
             }

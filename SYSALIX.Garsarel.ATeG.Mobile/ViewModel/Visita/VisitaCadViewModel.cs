@@ -66,8 +66,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             var ordens = new List<int>();
                       for (int i = 1; i <= 4; i++)
             {
-                var vis = serVisita.CheckOrdenVisita(DataVisita, i);
-                if (!vis)
+                var ordemOcupada = serVisita.CheckOrdenVisita(DataVisita, i);
+                if (!ordemOcupada)
                 {
                     ordens.Add(i);
                 }
@@ -86,9 +86,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
         #region Recomendações & Referências de Visitas
         public async Task<int> GetQtdItemsToDate(DateTime data)
         {
-            var _list = new List<VW_VISITA>();
-            _list = await serVisita.GetItemsAsync(data);
-            return _list.Count;
+            return (await serVisita.GetItemsAsync(data)).Count;
         }
 
         public REFERENCIA_DTO getReferenciaByVisitaRetorno(VISITA visitaRetorno)

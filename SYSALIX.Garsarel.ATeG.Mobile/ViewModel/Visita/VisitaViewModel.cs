@@ -49,7 +49,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             } 
         }
 
-        private SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.Global @global = SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.Global.Instance();
+        private Global global = Global.Instance();
+
 
         public VisitaViewModel(DateTime dateTime)
         {
@@ -83,9 +84,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             try
             {
                 Visitas.Clear();
-                var _list = await serVisita.GetItemsAsync(data);
+                var visitasDoDia = await serVisita.GetItemsAsync(data);
 
-                foreach (var item in _list)
+                foreach (var item in visitasDoDia)
                 {
                     // Order 0 or null gets an empty label; e.g. order 2 shows "2 ª Visita".
                     item.LB_PERIODO = item.NU_ORDEM_VISITA != null && item.NU_ORDEM_VISITA != 0 ? item.NU_ORDEM_VISITA.ToString() + " ª Visita" : "";
@@ -96,8 +97,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
                 // Empty day switches to the image, and a later non-empty load switches back to the
                 // list.
-                IsLista = _list.Count != 0;
-                IsImage = _list.Count == 0;
+                IsLista = visitasDoDia.Count != 0;
+                IsImage = visitasDoDia.Count == 0;
 
                 return;
             }
@@ -147,12 +148,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
             try
             {
                 int pedido = ++pedidoCalendario;
-                List<VISITA> ret = await serVisita.GetItemsByMonth(dataInicial, dataFinal);
+                List<VISITA> visitasDoMes = await serVisita.GetItemsByMonth(dataInicial, dataFinal);
                 if (pedido != pedidoCalendario)
                     return;
 
                 CalendarInlineEvents.Clear();
-                foreach (var item in ret) 
+                foreach (var item in visitasDoMes) 
                 { 
                     var color = getColorVisita(item);
 
@@ -206,9 +207,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
         {
             try
             {
-                var mockItems = serVisita.GetItems();
+                var todasVisitas = serVisita.GetItems();
 
-                if (mockItems.Count == 0)
+                if (todasVisitas.Count == 0)
                 {
                     IsLista = false;
                     IsImage = true;
@@ -229,17 +230,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
         public List<VW_VISITA> GetAllItems()
         {
-            var _list = new List<VW_VISITA>();
-            _list = serVisita.GetAllItems();
-
-            return _list;
+            return serVisita.GetAllItems();
         }
 
         public async Task<int> GetQtdItemsToDate(DateTime data)
         {
-            var _list = new List<VW_VISITA>();
-            _list = await serVisita.GetItemsAsync(data);
-            return _list.Count;
+            return (await serVisita.GetItemsAsync(data)).Count;
         }
     }
 

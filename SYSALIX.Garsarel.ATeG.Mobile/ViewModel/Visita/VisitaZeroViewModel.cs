@@ -159,9 +159,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
         /// </summary>
         public async Task<int> GetQtdItemsToDate(DateTime data)
         {
-            var _list = new List<VW_VISITA>();
-            _list = await serVisita.GetItemsAsync(data);
-            return _list.Count;
+            return (await serVisita.GetItemsAsync(data)).Count;
         }
         #endregion
     }
