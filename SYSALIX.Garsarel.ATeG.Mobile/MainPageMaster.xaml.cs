@@ -34,13 +34,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
             // Temporary folders are removed every time this page is constructed, before any stored
             // data is read.
             limparPastaTemp();
-            SISTEMA sistemaSigla = null, sistemaCPF = null;
+            SISTEMA sistemaNome = null, sistemaCPF = null;
 
             //Verificar se o usuário está logado
             if (global.UsuarioLogado != null)
             {
                 var sistema = new SistemaService();
-                sistemaSigla = sistema.GetItem("DSC_NOME");
+                sistemaNome = sistema.GetItem("DSC_NOME");
                 sistemaCPF = sistema.GetItem("NUM_CPF");
             }
 
@@ -55,9 +55,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
 
             // A missing DSC_NOME item marks the user as a guest. This also happens whenever there
             // is no signed-in user, because the items are only read in that case.
-            if (sistemaSigla == null)
+            if (sistemaNome == null)
             {
-                lblVendedor.Text = ("CADASTRE-SE").ToUpper();
+                lblVendedor.Text = "CADASTRE-SE";
                 btnLogout.Text = "LOGIN";
                 // This clears the logout icon that the XAML sets on Android and UWP, so the LOGIN
                 // button shows only text.
@@ -66,7 +66,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
             }
             else
             {
-                lblVendedor.Text = (sistemaSigla.VALOR).ToUpper();
+                lblVendedor.Text = sistemaNome.VALOR.ToUpper();
 
                 if (sistemaCPF == null)
                 {
@@ -89,14 +89,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
         {
             try
             {
-                ICaminho objHelper = DependencyService.Get<ICaminho>();
-                string pastaTempDB = objHelper.GetCaminho("TEMP_DB");
-                string pastaTempEnviaServidor = objHelper.GetCaminho("TEMP_SEND");
-                string pastaSyncData = objHelper.GetCaminho("SYNC_DATA");
-                string pastaTemp = objHelper.GetCaminho("TEMP");
-                string pastaUpload = objHelper.GetCaminho("UPLOAD");
-                string pastaPicture = objHelper.GetCaminho("Pictures");
-                string pastaImagensAteg = objHelper.GetCaminho("ImagensATeG");
+                ICaminho servicoCaminho = DependencyService.Get<ICaminho>();
+                string pastaTempDB = servicoCaminho.GetCaminho("TEMP_DB");
+                string pastaTempEnviaServidor = servicoCaminho.GetCaminho("TEMP_SEND");
+                string pastaSyncData = servicoCaminho.GetCaminho("SYNC_DATA");
+                string pastaTemp = servicoCaminho.GetCaminho("TEMP");
+                string pastaUpload = servicoCaminho.GetCaminho("UPLOAD");
+                string pastaPicture = servicoCaminho.GetCaminho("Pictures");
+                string pastaImagensAteg = servicoCaminho.GetCaminho("ImagensATeG");
 
 
                 // Each folder is checked before deletion because Directory.Delete throws when the
@@ -197,12 +197,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
                     if (global.UsuarioLogado != null)
                     {
                         var sistema = new SistemaService();
-                        var logado = sistema.GetItem("DSC_NOME");
-                        var logado2 = sistema.GetItem("NUM_CPF");
+                        var sistemaNome = sistema.GetItem("DSC_NOME");
+                        var sistemaCPF = sistema.GetItem("NUM_CPF");
 
                         // If either stored item is missing, the user goes straight to login with
                         // no confirmation and nothing is deleted.
-                        if (logado == null || logado2 == null)
+                        if (sistemaNome == null || sistemaCPF == null)
                         {
                             MessagingCenter.Send(EventArgs.Empty, "GoToLogin");
                         }
@@ -247,8 +247,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile
                 // there without changing it here stops the registration tap from working.
                 if (lblVendedor.Text.Equals("CADASTRE-SE"))
                 {
-                    frmCadastro cadastro = new frmCadastro(true);
-                    Navigation.PushModalAsync(cadastro);
+                    Navigation.PushModalAsync(new frmCadastro(true));
 
                     return;
                 }

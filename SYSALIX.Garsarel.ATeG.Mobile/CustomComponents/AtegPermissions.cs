@@ -41,8 +41,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
         public async static Task<PermissionStatus> CheckAndRequestLocationPermission()
         {
-            var status = await AtegPermissions.CheckAndRequestPermission<Permissions.LocationWhenInUse>();
-            return status;
+            return await AtegPermissions.CheckAndRequestPermission<Permissions.LocationWhenInUse>();
         }
 
         public static async Task<PermissionStatus> CheckAndRequestStoragePermission()
@@ -65,8 +64,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
         public static async Task<PermissionStatus> CheckAndRequestCameraPermission()
         {
-            var status = await AtegPermissions.CheckAndRequestPermission<Permissions.Camera>();
-            return status;
+            return await AtegPermissions.CheckAndRequestPermission<Permissions.Camera>();
         }
 
         /// <summary>

@@ -14,10 +14,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             {
                 // value is read as base64 text, not as raw bytes. Invalid text throws
                 // FormatException, and null yields a null image.
-                byte[] Base64Stream = System.Convert.FromBase64String(value.ToString());
+                byte[] bytesImagem = System.Convert.FromBase64String(value.ToString());
                 // Each call of the factory returns a new stream over the same bytes, so the image
                 // can be reloaded.
-                imageSource = ImageSource.FromStream(() => new MemoryStream(Base64Stream));
+                imageSource = ImageSource.FromStream(() => new MemoryStream(bytesImagem));
             }
             return imageSource;          
         }

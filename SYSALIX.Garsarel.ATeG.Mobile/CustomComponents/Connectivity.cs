@@ -40,10 +40,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
         {
             if (!Connectivity.IsConnected()) return false;
 
-            ConnectionType tipoDeConexao = ConnectionType.WiFi;
-
             // Requires WiFi among the active connection types; cellular alone returns false.
-            if (!CrossConnectivity.Current.ConnectionTypes.Contains(tipoDeConexao)) return false;
+            if (!CrossConnectivity.Current.ConnectionTypes.Contains(ConnectionType.WiFi)) return false;
 
             return true;
         }

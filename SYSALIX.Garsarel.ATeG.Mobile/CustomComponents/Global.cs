@@ -10,7 +10,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
         {
             get
             {
-                return Environment.GetEnvironmentVariable("ATEG_BASE_ADDRESS") ?? $"http://ateg.example";
+                return Environment.GetEnvironmentVariable("ATEG_BASE_ADDRESS") ?? "http://ateg.example";
             }
         }
 
@@ -37,8 +37,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             }
         }
 
-        public static string BASE_ADDRESS_SINCRONIZAR { get { return $"{BASE_ADDRESS}" + (BASE_ADDRESS.Contains("ds6") ? $"/dev.user/{PASTA_DS6}/" :"/ateg/") + "sincronia-mobile/sincronizar"; } }
-        public static string BASE_ADDRESS_ATEG { get { return $"{BASE_ADDRESS}" + (BASE_ADDRESS.Contains("ds6") ? $"/dev.user/{PASTA_DS6}/" : "/ateg/") + "sincronia-mobile/"; } }
+        public static string BASE_ADDRESS_SINCRONIZAR { get { return BASE_ADDRESS + (BASE_ADDRESS.Contains("ds6") ? $"/dev.user/{PASTA_DS6}/" :"/ateg/") + "sincronia-mobile/sincronizar"; } }
+        public static string BASE_ADDRESS_ATEG { get { return BASE_ADDRESS + (BASE_ADDRESS.Contains("ds6") ? $"/dev.user/{PASTA_DS6}/" : "/ateg/") + "sincronia-mobile/"; } }
         public static string ENV { get { 
                 return BASE_ADDRESS.Contains("ds6") ? "D" : (BASE_ADDRESS.Contains("hmg") ? "H": "P"); 
             } }

@@ -45,8 +45,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
             var mac = WinRTCrypto.MacAlgorithmProvider.OpenAlgorithm(MacAlgorithm.HmacSha1);
             var keyMaterial = WinRTCrypto.CryptographicBuffer.ConvertStringToBinary(key, Encoding.UTF8);
             var cryptoKey = mac.CreateKey(keyMaterial);
-            var buffMsg = WinRTCrypto.CryptographicEngine.Sign(cryptoKey, WinRTCrypto.CryptographicBuffer.ConvertStringToBinary(input, Encoding.UTF8));
-            return WinRTCrypto.CryptographicBuffer.EncodeToBase64String(buffMsg);
+            var assinatura = WinRTCrypto.CryptographicEngine.Sign(cryptoKey, WinRTCrypto.CryptographicBuffer.ConvertStringToBinary(input, Encoding.UTF8));
+            return WinRTCrypto.CryptographicBuffer.EncodeToBase64String(assinatura);
         }
 
         /// <summary>

@@ -22,12 +22,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            var messageVm = item as Message;
+            var mensagem = item as Message;
             // Items that are not Message get no template.
-            if (messageVm == null)
+            if (mensagem == null)
                 return null;
 
-            return messageVm.IsIncoming
+            return mensagem.IsIncoming
                 ? incomingDataTemplate
                 : outgoingDataTemplate;
         }

@@ -23,16 +23,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            // Every item must be REL_VISITA_RECOMENDACAO. Anything else makes itemrvr null, and
+            // Every item must be REL_VISITA_RECOMENDACAO. Anything else makes relVisitaRecomendacao null, and
             // the next line throws.
-            var itemrvr = item as REL_VISITA_RECOMENDACAO;
+            var relVisitaRecomendacao = item as REL_VISITA_RECOMENDACAO;
 
             // ABERTO and any unlisted situation both show the unchecked row.
-            if (itemrvr.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.ABERTO)
+            if (relVisitaRecomendacao.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.ABERTO)
                 return ItemUnchecked;
-            else if (itemrvr.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.CONCLUIDA)
+            else if (relVisitaRecomendacao.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.CONCLUIDA)
                 return ItemChecked;
-            else if (itemrvr.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.CANCELADA)
+            else if (relVisitaRecomendacao.COD_REL_VIS_SITUACAO_RECOMENDA == REL_VIS_SITUACAO_RECOMENDACAO.CANCELADA)
                 return ItemCancelado;
             else
                 return ItemUnchecked;

@@ -29,8 +29,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
 		private static void Toast(string message, string type)
 		{
-			var config = new ToastConfig(message) { };
-			config.SetDuration(new TimeSpan(0, 0, 0, 0, 2000));
+			var config = new ToastConfig(message);
+			config.SetDuration(TimeSpan.FromSeconds(SHORT_DELAY));
 			// An unrecognised type leaves the background at the library default; every colour
 			// toast lasts 2 seconds regardless of type.
 			switch (type)

@@ -14,8 +14,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Customs
             var utc = DateTime.UtcNow;
             // If the platform has no zone with this ID, FindSystemTimeZoneById throws
             // TimeZoneNotFoundException.
-            var cstZone = TimeZoneInfo.FindSystemTimeZoneById("America/Sao_Paulo");
-            return TimeZoneInfo.ConvertTimeFromUtc(utc, cstZone);
+            var fusoSaoPaulo = TimeZoneInfo.FindSystemTimeZoneById("America/Sao_Paulo");
+            return TimeZoneInfo.ConvertTimeFromUtc(utc, fusoSaoPaulo);
         }
 
         /// <summary>

@@ -17,18 +17,18 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database
     {
         public SQLite.SQLiteConnection _conexao;
         public SQLite.SQLiteAsyncConnection _conexaoAsync;
-        private readonly ICaminho dep;
+        private readonly ICaminho servicoCaminho;
         public DbContextUsuario()
         {
             // Any failure during setup is swallowed, which leaves _conexao and _conexaoAsync null.
             // Callers must not assume they are set.
             try
             {
-                Global g = Global.Instance();
-                dep = DependencyService.Get<ICaminho>();
+                Global global = Global.Instance();
+                servicoCaminho = DependencyService.Get<ICaminho>();
                 // UsuarioLogado must be set before construction, because it picks the file. For
                 // example, user "ABC" gives "ATeG_ABC.sqlite".
-                string caminho = dep.ObterCaminho(string.Format("ATeG_{0}.sqlite", g.UsuarioLogado));
+                string caminho = servicoCaminho.ObterCaminho(string.Format("ATeG_{0}.sqlite", global.UsuarioLogado));
                 // This runs before any connection is opened. Its result is ignored.
                 VerifyDatabase(caminho);
                 this._conexao = CreateConnection(caminho);
@@ -48,7 +48,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database
         /// <returns></returns>
         public bool VerifyDatabase(string caminho)
         {
-            return dep.VerifyDatabase(caminho);
+            return servicoCaminho.VerifyDatabase(caminho);
         }
         /// <summary>
         /// Cria a conexão como base de dados e realiza operações sincronas

@@ -30,12 +30,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Helpers
                 throw new Exception("QR-Code Inválido.\n\nEste QR-Code não é reconhecido pelo aplicativo SISATeG.");
             }
 
-            QR_PROPRIEDADE objJson = JsonConvert.DeserializeObject<QR_PROPRIEDADE>(qrFinal);
+            QR_PROPRIEDADE qrPropriedade = JsonConvert.DeserializeObject<QR_PROPRIEDADE>(qrFinal);
 
-            if (objJson != null)
+            if (qrPropriedade != null)
             {
                 // Zero means the technician field was missing or empty in the JSON.
-                if (objJson.COD_TECNICO != 0)
+                if (qrPropriedade.COD_TECNICO != 0)
                 {// Validar se o usuário do app é o mesmo do ATeG Computador
 
                     SistemaViewModel sistemaViewModel = new SistemaViewModel();
@@ -45,7 +45,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Helpers
                     bool Valid = false;
                     if (codUsuario != null)
                     {
-                        if (codUsuario == objJson.COD_TECNICO.ToString())
+                        if (codUsuario == qrPropriedade.COD_TECNICO.ToString())
                         {
                             Valid = true;
                         }
@@ -58,7 +58,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Helpers
                         USUARIO usuario = db.GetUsuario(login);
                         if (usuario != null)
                         {
-                            if (usuario.COD_USUARIO == objJson.COD_TECNICO)
+                            if (usuario.COD_USUARIO == qrPropriedade.COD_TECNICO)
                             {
                                 Valid = true;
                             }
@@ -67,7 +67,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Helpers
 
                     // When no user can be resolved, Valid stays false and the code is rejected.
                     if (Valid)
-                        return objJson;
+                        return qrPropriedade;
                     else
                         throw new Exception("Usuário do ATeG do Computador diferente do acessado pelo aplicativo do Celular.");
                 }

@@ -42,9 +42,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api.AtegWeb
             // reference-type elements, and the excluded names are skipped.
             foreach (var property in dataToUpload.GetType().GetProperties().Where(w => w.Name != "UltimaSincronizacao" && w.Name != "Versao" && w.Name != "Users" && w.Name != "RECOMENDACAO").ToArray())
             {
-                var tbDta = property.GetValue(dataToUpload);
+                var colecao = property.GetValue(dataToUpload);
                 // A null collection is counted as zero items.
-                var data = tbDta != null ? new List<object>((IEnumerable<object>)tbDta) : new List<object>();
+                var data = colecao != null ? new List<object>((IEnumerable<object>)colecao) : new List<object>();
                 var sinc = new InfoSincronizacaoItem();
                 if (!ContainsKey(property.Name))
                 {
@@ -65,12 +65,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api.AtegWeb
         /// <summary>
         /// Same as SetExportacao but fills the import counts, again keyed by property name.
         /// </summary>
-        public InfoSincronizacaoDictionary SetImportacao(ResultSincronizacao dataToUpload, string id_Sinc)
+        public InfoSincronizacaoDictionary SetImportacao(ResultSincronizacao dadosRecebidos, string id_Sinc)
         {
-            foreach (var property in dataToUpload.GetType().GetProperties().Where(w => w.Name != "UltimaSincronizacao" && w.Name != "Versao" && w.Name != "Users" && w.Name != "RECOMENDACAO").ToArray())
+            foreach (var property in dadosRecebidos.GetType().GetProperties().Where(w => w.Name != "UltimaSincronizacao" && w.Name != "Versao" && w.Name != "Users" && w.Name != "RECOMENDACAO").ToArray())
             {
-                var tbDta = property.GetValue(dataToUpload);
-                var data = tbDta != null ? new List<object>((IEnumerable<object>)tbDta) : new List<object>();
+                var colecao = property.GetValue(dadosRecebidos);
+                var data = colecao != null ? new List<object>((IEnumerable<object>)colecao) : new List<object>();
                 var sinc = new InfoSincronizacaoItem();
                 if (!ContainsKey(property.Name))
                 {

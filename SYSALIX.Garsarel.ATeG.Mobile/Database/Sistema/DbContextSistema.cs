@@ -18,13 +18,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database.Sistema
     {
         public SQLite.SQLiteConnection _conexao;
         public SQLite.SQLiteAsyncConnection _conexaoAsync;
-        private ICaminho dep;
+        private ICaminho servicoCaminho;
         public DbContextSistema()
         {             
             // Unlike the per-user context, this has no try/catch, so failures here reach the
             // caller.
-            dep = DependencyService.Get<ICaminho>();
-            string caminho = dep.ObterCaminho("ATeG_Sistema.sqlite");
+            servicoCaminho = DependencyService.Get<ICaminho>();
+            string caminho = servicoCaminho.ObterCaminho("ATeG_Sistema.sqlite");
             this._conexao = CreateConnection(caminho);
             this._conexaoAsync = CreateConnectionAsync(caminho);
             CreateTables();
@@ -36,7 +36,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database.Sistema
         /// <returns></returns>
         public bool VerifyDatabase(string caminho)
         {
-            return dep.VerifyDatabase(caminho);
+            return servicoCaminho.VerifyDatabase(caminho);
         }
         /// <summary>
         /// Cria a conexão como base de dados e realiza operações sincronas
@@ -138,14 +138,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Database.Sistema
             // The lookup upper-cases the name only for comparison. The name is stored as given.
             var usuarioExistente = this.GetUsuario(item.DSC_USUARIO);
 
-            item.DSC_USUARIO = item.DSC_USUARIO;
             // item must arrive with the plain password. It is replaced by its hash, using the user
             // name as key.
             item.DSC_SENHA = SecurityCryptography.GetHash(item.DSC_SENHA, item.DSC_USUARIO);
-            item.DSC_NOME = item.DSC_NOME;
-            item.DSC_TOKEN = item.DSC_TOKEN;
-            item.NUM_CPF = item.NUM_CPF;
-            item.ROWID = item.ROWID;
 
 
             // An existing user with the same name is updated rather than duplicated.

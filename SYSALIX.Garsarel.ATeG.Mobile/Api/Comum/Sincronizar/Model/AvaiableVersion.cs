@@ -22,8 +22,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Api.Comum.Sincronizar.Model
                     versao += ".0";
                 }
                 // Version is left null when the text does not parse.
-                System
-                .Version.TryParse(versao, out System.Version version);
+                System.Version.TryParse(versao, out System.Version version);
                 Version = version;
             }
         }
