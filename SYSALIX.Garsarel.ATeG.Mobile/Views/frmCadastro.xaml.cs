@@ -111,11 +111,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                     else
                         login = txtEmail.Text.Trim().ToLower();
 
-                    string password = (txtSenha.Text).ToUpper();
+                    string password = txtSenha.Text.ToUpper();
                     
                     if (!Conected || !ReachRunning)
                     {
-                        UserSistema = new USUARIO();
                         UserSistema = databaseSistema.GetUsuario(login);
                         if (UserSistema != null)
                         {

@@ -147,17 +147,17 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                     }
                     else
                     {
-                    IResourceResult<LoginViewModel> rr = await AtegWebClient.Login(txtUsuario.Text.Trim(), password);
-                        if (rr == null)
+                    IResourceResult<LoginViewModel> resultadoLogin = await AtegWebClient.Login(txtUsuario.Text.Trim(), password);
+                        if (resultadoLogin == null)
                         {
                             throw new Exception("Falha ao realizar o login.");
                         }
                         else
                         {
-                            if (!rr.Success)
+                            if (!resultadoLogin.Success)
                             {
                                 string messages = string.Empty;
-                                foreach (ResultMessage msg in rr.Messages.App)
+                                foreach (ResultMessage msg in resultadoLogin.Messages.App)
                                 {
                                     if (msg.Text.Equals("Usuário não existe."))
                                     {
@@ -175,9 +175,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                             else
                             {
                                 bool isTecnico = false;
-                                if (rr.Data.Perfis != null)
+                                if (resultadoLogin.Data.Perfis != null)
                                 {
-                                    foreach (string perfil in rr.Data.Perfis)
+                                    foreach (string perfil in resultadoLogin.Data.Perfis)
                                     {
                                         if (perfil == "ATEG_TECNICO_CAMPO")
                                         {
@@ -185,16 +185,16 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
                                         }
                                     }
                                 }
-                                if (rr.Data.Token == "")
+                                if (resultadoLogin.Data.Token == "")
                                 {
                                     throw new Exception("Token não encontrado.");
                                 }
                                 _dialog.Title = "Salvando informações...";
                                 global.UsuarioLogado = login;
-                                USUARIO user = new USUARIO { DSC_USUARIO = login, DSC_NOME = rr.Data.Nome, DSC_SENHA = password, DSC_TOKEN = rr.Data.Token, DSC_LOGIN = rr.Data.Login, COD_USUARIO = rr.Data.Cod_Usuario, NUM_CPF = rr.Data.Cpf, DSC_EMAIL = rr.Data.Email, SIGLA_UF = rr.Data.UF_Regional?.FirstOrDefault(), TECNICO = isTecnico };
-                                if (rr.Data.RowId != null)
+                                USUARIO user = new USUARIO { DSC_USUARIO = login, DSC_NOME = resultadoLogin.Data.Nome, DSC_SENHA = password, DSC_TOKEN = resultadoLogin.Data.Token, DSC_LOGIN = resultadoLogin.Data.Login, COD_USUARIO = resultadoLogin.Data.Cod_Usuario, NUM_CPF = resultadoLogin.Data.Cpf, DSC_EMAIL = resultadoLogin.Data.Email, SIGLA_UF = resultadoLogin.Data.UF_Regional?.FirstOrDefault(), TECNICO = isTecnico };
+                                if (resultadoLogin.Data.RowId != null)
                                 {
-                                    user.ROWID = (Guid)rr.Data.RowId;
+                                    user.ROWID = (Guid)resultadoLogin.Data.RowId;
                                 }
                                 App.DatabaseSistema.SetUsuario(user);
                                 saveDataLogin(user);
@@ -243,8 +243,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views
         {
             try
             {
-                frmCadastro frm = new frmCadastro(false);
-                Navigation.PushAsync(frm);
+                Navigation.PushAsync(new frmCadastro(false));
             }
             catch (Exception ex)
             {

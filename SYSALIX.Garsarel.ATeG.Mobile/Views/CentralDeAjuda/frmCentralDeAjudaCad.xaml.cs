@@ -97,9 +97,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda
                     await Navigation.PushAsync(Pagina);
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                await DisplayAlert("Error...", e1.Message, "OK");
+                await DisplayAlert("Error...", ex.Message, "OK");
             }
         }
 
@@ -114,9 +114,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda
                     await Navigation.PushAsync(Pagina);
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                await DisplayAlert("Error...", e1.Message, "OK");
+                await DisplayAlert("Error...", ex.Message, "OK");
             }
         }
 

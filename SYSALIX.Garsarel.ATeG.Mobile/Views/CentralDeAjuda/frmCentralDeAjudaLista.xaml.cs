@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class frmCentralDeAjudaLista : ContentPage {
-        private global::SYSALIX.Garsarel.ATeG.Mobile.ViewModel.CentralDeAjuda.CentralDeAjudaViewModel viewModel;
+        private ViewModel.CentralDeAjuda.CentralDeAjudaViewModel viewModel;
 
         public frmCentralDeAjudaLista () {
             InitializeComponent ();
@@ -15,13 +15,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.CentralDeAjuda {
         async private void Handle_ItemTapped (object sender, Xamarin.Forms.ItemTappedEventArgs e) {
             try {
                 using (Acr.UserDialogs.UserDialogs.Instance.Loading ("")) {
-                    var ROWID = e.Item as Models.vwCHAMADO;
-                    if (ROWID == null)
+                    var item = e.Item as Models.vwCHAMADO;
+                    if (item == null)
                         return;
-                    var g = viewModel.getChamado(ROWID.ROWID);
-                    if (g == null)
+                    var chamado = viewModel.getChamado(item.ROWID);
+                    if (chamado == null)
                         return;
-                    await Navigation.PushAsync (new frmCentralDeAjudaCad (g));
+                    await Navigation.PushAsync (new frmCentralDeAjudaCad (chamado));
                     ((ListView)sender).SelectedItem = null;
                 }
             }

@@ -59,10 +59,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
         {
             try
             {
-                var path = args.Location;
                 // Subscribers run before the pop, so they still see this page on the navigation
                 // stack.
-                saveImage?.Invoke(this, path);
+                saveImage?.Invoke(this, args.Location);
                 await Navigation.PopModalAsync();
             }
             catch(Exception ex)

@@ -45,7 +45,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
             // the page twice. The page is popped before BarcodeReaded fires, so a handler that
             // pushes a new page starts from the screen below. Exceptions are swallowed, so a
             // failed pop also skips the event.
-            QRCodeView.OnScanResult += result => { Device.BeginInvokeOnMainThread(async () => { try { QRCodeView.IsAnalyzing = false; await Navigation.PopModalAsync(); BarcodeReaded?.Invoke(this, result.Text); } catch (Exception) { }; }); };
+            QRCodeView.OnScanResult += result => { Device.BeginInvokeOnMainThread(async () => { try { QRCodeView.IsAnalyzing = false; await Navigation.PopModalAsync(); BarcodeReaded?.Invoke(this, result.Text); } catch (Exception) { } }); };
         }
 
         private async void btnCancelar_Clicked(object sender, EventArgs e)

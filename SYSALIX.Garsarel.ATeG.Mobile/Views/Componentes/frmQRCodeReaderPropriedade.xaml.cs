@@ -71,7 +71,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes
 						// runs.
 						if (Navigation.ModalStack.Count > 0)
 						{
-							using (var x = UserDialogs.Instance.Loading(""))
+							using (UserDialogs.Instance.Loading(""))
 							{
 								await Navigation.PopModalAsync();
 							}

@@ -41,20 +41,20 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Configuracoes
                 {
                     using (UserDialogs.Instance.Loading())
                     {
-                        var custCrossLatestVersion = CrossLatestVersion.Current;
+                        var latestVersion = CrossLatestVersion.Current;
 
-                        if (!await custCrossLatestVersion.IsUsingLatestVersion())
+                        if (!await latestVersion.IsUsingLatestVersion())
                         {
                             var res = await DisplayAlert("Nova versão disponivel", "Existe uma nova versão deste app, deseja atualizar?", "Sim", "Não");
                             if (res)
                             {
-                                await custCrossLatestVersion.OpenAppInStore();
+                                await latestVersion.OpenAppInStore();
                             }
                         }
                         else
                         {
-                            var instaledVersion = custCrossLatestVersion.InstalledVersionNumber;
-                            var storeVersion = await custCrossLatestVersion.GetLatestVersionNumber();
+                            var instaledVersion = latestVersion.InstalledVersionNumber;
+                            var storeVersion = await latestVersion.GetLatestVersionNumber();
                             await DisplayAlert("VERSÃO DO APLICATIVO", $"Versão Atual: {instaledVersion}\nVersão Disponível: {storeVersion}", "OK");
                         }
                     }
@@ -104,20 +104,20 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Configuracoes
 
             sendDatabase.Tapped += async (sender, e) =>
             {
-                ICaminho custICaminho = DependencyService.Get<ICaminho>();
-                var SYNC_PATH_COPY = custICaminho.GetCaminho("TEMP_DB");
-                var SYNC_PATH_TEMP = custICaminho.GetCaminho("TEMP_SEND");
+                ICaminho servicoCaminho = DependencyService.Get<ICaminho>();
+                var SYNC_PATH_COPY = servicoCaminho.GetCaminho("TEMP_DB");
+                var SYNC_PATH_TEMP = servicoCaminho.GetCaminho("TEMP_SEND");
                 try
                 {
                     using (UserDialogs.Instance.Loading("Bucando dados..."))
                     {
-                        var cusGlobal = Global.Instance();
+                        var global = Global.Instance();
                         // The source folder is found by removing "/TEMP_DB" from the copy path.
                         // This assumes the copy folder sits directly inside the databases folder.
                         var dir = new DirectoryInfo(SYNC_PATH_COPY.Replace("/TEMP_DB", ""));
                         foreach (FileInfo file in dir.GetFiles("*.sqlite"))
                         {
-                            string destFile = custICaminho.GetCaminhoArquivo(SYNC_PATH_COPY, file.Name);
+                            string destFile = servicoCaminho.GetCaminhoArquivo(SYNC_PATH_COPY, file.Name);
                             // File.Copy without overwrite throws if the file already exists. The
                             // finally block deletes the copy folder so each export starts empty.
                             File.Copy(file.ToString(), destFile);
@@ -125,7 +125,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Configuracoes
 
                         // The stamp has 14 digits, down to the second. Two exports by the same
                         // user in the same second get the same zip name.
-                        var filePath = custICaminho.GetCaminhoArquivo(SYNC_PATH_TEMP, $"SISATeG_{cusGlobal.UsuarioLogado}_{Utils.DateTimeNow():ddMMyyyyHHmmss}.zip");
+                        var filePath = servicoCaminho.GetCaminhoArquivo(SYNC_PATH_TEMP, $"SISATeG_{global.UsuarioLogado}_{Utils.DateTimeNow():ddMMyyyyHHmmss}.zip");
                         // The zip is written to TEMP_SEND, not TEMP_DB, so it does not try to
                         // include itself. CreateFromDirectory throws if the zip file already
                         // exists.
@@ -152,10 +152,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Configuracoes
             };
             limpaArqSincronizacao.Tapped += async (sender, e) =>
             {
-                ICaminho custICaminho = DependencyService.Get<ICaminho>();
-                var SYNC_PATH = custICaminho.GetCaminho("SYNC_DATA");
-                var SYNC_PATH_TEMP = custICaminho.GetCaminho("TEMP");
-                var SYNC_UPLOAD = custICaminho.GetCaminho("UPLOAD");
+                ICaminho servicoCaminho = DependencyService.Get<ICaminho>();
+                var SYNC_PATH = servicoCaminho.GetCaminho("SYNC_DATA");
+                var SYNC_PATH_TEMP = servicoCaminho.GetCaminho("TEMP");
+                var SYNC_UPLOAD = servicoCaminho.GetCaminho("UPLOAD");
                 try
                 {
                     using (UserDialogs.Instance.Loading("Processando arquivos ...")) {
@@ -186,11 +186,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Configuracoes
         /// </summary>
         async void qrCodeView_Readed(object sender, string e)
         {
-            var custProp = new PropriedadeService();
-            var custPROP = await custProp.getPropTecByQRCode(e);
-            if (custPROP != null)
+            var propriedadeService = new PropriedadeService();
+            var propriedade = await propriedadeService.getPropTecByQRCode(e);
+            if (propriedade != null)
             {
-                await DisplayAlert("Resultado:", $"Propriedade: {custPROP.NM_IMOVEL}\nProdutor: {custPROP.DSC_NOME}\nAtividade: {custPROP.NM_ATIVIDADE}", "OK");
+                await DisplayAlert("Resultado:", $"Propriedade: {propriedade.NM_IMOVEL}\nProdutor: {propriedade.DSC_NOME}\nAtividade: {propriedade.NM_ATIVIDADE}", "OK");
             }
             else
             {

@@ -40,8 +40,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
 
             // Classifications 1 and 2 are read-only here: renaming, saving and deleting are all
             // hidden.
-            if (Registro.NU_CLASSIFICACAO == 1 ||
-                Registro.NU_CLASSIFICACAO == 2)
+            if (Registro.NU_CLASSIFICACAO == (int)EnumArquivoClassificacao.Checkin ||
+                Registro.NU_CLASSIFICACAO == (int)EnumArquivoClassificacao.Checkout)
             {
                 grdEditName.IsVisible = false;
                 btnDeletar.IsVisible = false;
@@ -70,11 +70,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
             // A null path or an empty string both fall through to the download prompt.
             if (Registro.BASE64 != null)
             {
-                var Base64Stream = Convert.FromBase64String(Registro.BASE64);
+                var bytesImagem = Convert.FromBase64String(Registro.BASE64);
 
                 // The factory builds a fresh MemoryStream on each call, so the image can be
                 // reloaded without a stream that was already read and disposed.
-                imgGaleria.Source = ImageSource.FromStream(() => new MemoryStream(Base64Stream));
+                imgGaleria.Source = ImageSource.FromStream(() => new MemoryStream(bytesImagem));
                 grdDownload.IsVisible = false;
                 grdImg.IsVisible = true;
             }
@@ -134,7 +134,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
                     Registro.DSC_LEGENDA = txtNome.Text;
                     await viewModel.UptItem(Registro);
 
-                    SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.ToastMessage.InfoAlert("Atualizado com Sucesso!");
+                    ToastMessage.InfoAlert("Atualizado com Sucesso!");
 
                     // Listeners are told to reload before the page is popped, so the gallery list
                     // is refreshed when it reappears.
@@ -170,7 +170,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
 
                         if (resposta)
                         {
-                            SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.ToastMessage.DarkAlert("Deletado com Sucesso!");
+                            ToastMessage.DarkAlert("Deletado com Sucesso!");
 
                             ListarTodos?.Invoke(this, "");
                             await Navigation.PopAsync();

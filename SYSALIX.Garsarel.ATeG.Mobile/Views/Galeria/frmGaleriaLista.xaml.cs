@@ -45,7 +45,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
 
                 if(Registro != null)
                 {
-                    lblData.Text = string.Format("{0}", Registro.DAT_VISITA.ToString("dd/MM/yyyy"));
+                    lblData.Text = Registro.DAT_VISITA.ToString("dd/MM/yyyy");
                 }
 
                 // A visit tied to a closed monthly report hides the camera button and shows an
@@ -73,7 +73,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
             }
         }
 
-        #region [ DELEGATES ]
+        #region [ METODOS ]
 
         private void _painelAviso(Boolean visible = false, string text = "", string color = "#FF0000", bool clicable = false)
         {
@@ -121,7 +121,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
                     Typeface = typeface,
                     TextSize = Convert.ToInt64(Device.GetNamedSize(NamedSize.Large, typeof(Label))),
                     IsAntialias = true,
-                    Color = new SKColor(255, 255, 0)
+                    Color = SKColors.Yellow
                 };
 
                 // The text baseline sits 4 pixels above the bottom edge, so the date is drawn just
@@ -143,10 +143,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Galeria
 
                 canvas.Flush();
                 var img = SKImage.FromBitmap(bitmap);
-                var ms = img.Encode(SKEncodedImageFormat.Jpeg, 70);
-                var BASE64 = Convert.ToBase64String(ms.ToArray());
+                var skData = img.Encode(SKEncodedImageFormat.Jpeg, 70);
+                var BASE64 = Convert.ToBase64String(skData.ToArray());
 
-                ms.Dispose();
+                skData.Dispose();
                 img.Dispose();
                 canvas.Dispose();
                 paint.Dispose();

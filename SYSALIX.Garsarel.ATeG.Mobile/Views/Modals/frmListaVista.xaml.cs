@@ -229,8 +229,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Modals
             try
             {
                 Point position = new Point();
-                position.X = (double)e.Position.X;
-                position.Y = (double)e.Position.Y;
+                position.X = e.Position.X;
+                position.Y = e.Position.Y;
 
                 if (e.Action == DragAction.Drop)
                 {
@@ -255,8 +255,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Modals
                             int OldValue = e.OldIndex + 1;
                             int NewValue = e.NewIndex + 1;
 
-                            var visitaService = new VisitaService();
-                            visitaService.UptAndAdjustVisitOrder(item.ROWID, OldValue, NewValue);
+                            new VisitaService().UptAndAdjustVisitOrder(item.ROWID, OldValue, NewValue);
 
                             ToastMessage.SuccessAlert("Atualizado com Sucesso!");
                         }

@@ -32,12 +32,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Modals
                         // The menu is popped before the session keys are removed, so the page
                         // under it is shown again before the GoToLogin message goes out.
                         await Navigation.PopAsync();
-                        SistemaService s = new SistemaService();
+                        SistemaService sistemaService = new SistemaService();
                         // Removing these three keys is the whole logout; any other stored session
                         // key would survive it.
-                        s.DeleteItem("DSC_TOKEN");
-                        s.DeleteItem("COD_USUARIO");
-                        s.DeleteItem("NUM_CPF");
+                        sistemaService.DeleteItem("DSC_TOKEN");
+                        sistemaService.DeleteItem("COD_USUARIO");
+                        sistemaService.DeleteItem("NUM_CPF");
                         MessagingCenter.Send<EventArgs>(EventArgs.Empty, "GoToLogin");
                     }
                 }

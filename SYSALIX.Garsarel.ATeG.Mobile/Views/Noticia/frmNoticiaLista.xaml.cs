@@ -44,9 +44,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Noticia
                     if (tapedItem == null)
                         return;
 
-                    var obj = await viewModel.getNoticia(tapedItem.COD_NOTICIA);
+                    var noticia = await viewModel.getNoticia(tapedItem.COD_NOTICIA);
 
-                    await Navigation.PushAsync(new frmNoticiaCad(obj));
+                    await Navigation.PushAsync(new frmNoticiaCad(noticia));
 
                     ((Xamarin.Forms.ListView)sender).SelectedItem = null;
                 }

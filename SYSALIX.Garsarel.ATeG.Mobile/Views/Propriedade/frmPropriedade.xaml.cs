@@ -101,9 +101,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
                 {
                     using (UserDialogs.Instance.Loading())
                     {
-                        frmMapa frm = new frmMapa(Registro);
-
-                        await Navigation.PushAsync(frm);
+                        await Navigation.PushAsync(new frmMapa(Registro));
                     }
                 }
                 else

@@ -1,21 +1,29 @@
 using System;
+using Acr.UserDialogs;
+using SYSALIX.Garsarel.ATeG.Mobile.CustomComponents;
+using SYSALIX.Garsarel.ATeG.Mobile.Helpers;
+using SYSALIX.Garsarel.ATeG.Mobile.Models;
+using SYSALIX.Garsarel.ATeG.Mobile.Services;
+using SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Propriedade;
+using SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 {
 
-	[global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class frmPropriedadesLista : global::Xamarin.Forms.ContentPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class frmPropriedadesLista : ContentPage
 	{
-		private global::SYSALIX.Garsarel.ATeG.Mobile.Services.PropriedadeService serPropriedade;
-		private global::SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Propriedade.PropriedadeViewModel viewModel;
+		private PropriedadeService serPropriedade;
+		private PropriedadeViewModel viewModel;
 
 		public frmPropriedadesLista()
 		{
-			this.serPropriedade = new global::SYSALIX.Garsarel.ATeG.Mobile.Services.PropriedadeService();
+			this.serPropriedade = new PropriedadeService();
 			this.InitializeComponent();
 
-			this.BindingContext = this.viewModel = new SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Propriedade.PropriedadeViewModel(false, true);
+			this.BindingContext = this.viewModel = new PropriedadeViewModel(false, true);
 
 			this.viewModel.SearchCommand.Execute(null);
 
@@ -23,7 +31,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 
 		}
 		
-		private void ListarTodos(object sender, global::SYSALIX.Garsarel.ATeG.Mobile.Models.PROPRIEDADE e)
+		private void ListarTodos(object sender, PROPRIEDADE e)
 		{
 			if (e != null)
 			{
@@ -31,22 +39,22 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 			}
 		}
 
-		private async void ListaPropriedades_ItemSelected(object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
+		private async void ListaPropriedades_ItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
 			try
 			{
-				var propriedadeScreen = e.SelectedItem as global::SYSALIX.Garsarel.ATeG.Mobile.Models.vwPROPRIEDADE;
+				var vwPropriedade = e.SelectedItem as vwPROPRIEDADE;
 
-				if (propriedadeScreen == null)
+				if (vwPropriedade == null)
 					return;
 
-				var Propriedade = viewModel.getPropriedade(propriedadeScreen.ROWID);
+				var Propriedade = viewModel.getPropriedade(vwPropriedade.ROWID);
 
 				if (Propriedade != null)
 				{
-					using (Acr.UserDialogs.UserDialogs.Instance.Loading())
+					using (UserDialogs.Instance.Loading())
 					{
-						var frmPropriedadeScreen = new global::SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade.frmPropriedade(Propriedade);
+						var frmPropriedadeScreen = new frmPropriedade(Propriedade);
 						frmPropriedadeScreen.ListarTodos += ListarTodos;
 
 						await Navigation.PushAsync(frmPropriedadeScreen);
@@ -74,7 +82,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 
 		public bool IsScanning { get; set; }
 
-		private async void btnNovo_Clicked(object sender, System.EventArgs e)
+		private async void btnNovo_Clicked(object sender, EventArgs e)
 		{
 			try
 			{
@@ -83,9 +91,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 
 				IsScanning = true;
 
-				using (Acr.UserDialogs.UserDialogs.Instance.Loading())
+				using (UserDialogs.Instance.Loading())
 				{
-					var frmQrCodeReaderPropriedadeScreen = new SYSALIX.Garsarel.ATeG.Mobile.Views.Componentes.frmQRCodeReaderPropriedade();
+					var frmQrCodeReaderPropriedadeScreen = new frmQRCodeReaderPropriedade();
 					frmQrCodeReaderPropriedadeScreen.BarcodeReaded += QrCodeView_BarcodeReaded;
 					frmQrCodeReaderPropriedadeScreen.Disappearing += QrCodeView_Disappearing;
 
@@ -111,15 +119,15 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 		{
 			try
 			{
-				using (Acr.UserDialogs.UserDialogs.Instance.Loading())
+				using (UserDialogs.Instance.Loading())
 				{
 					//Converter os itens do QRCode...
-					var qrPropriedade = global::SYSALIX.Garsarel.ATeG.Mobile.Helpers.QRCodePropriedadeHelper.ReturnValueQrPropriedade(e);
+					var qrPropriedade = QRCodePropriedadeHelper.ReturnValueQrPropriedade(e);
 
-					var Propriedade = global::SYSALIX.Garsarel.ATeG.Mobile.Helpers.QRCodePropriedadeHelper.ReturnPropriedadeByQR(qrPropriedade);
-					var Usuario = global::SYSALIX.Garsarel.ATeG.Mobile.Helpers.QRCodePropriedadeHelper.ReturnUsuarioProdutorByQR(qrPropriedade);
-					var PropriedadeAtividade = global::SYSALIX.Garsarel.ATeG.Mobile.Helpers.QRCodePropriedadeHelper.ReturnPropriedadeAtividadeByQR(qrPropriedade);
-					var PropriedadeUsuario = global::SYSALIX.Garsarel.ATeG.Mobile.Helpers.QRCodePropriedadeHelper.ReturnPropriedadeUsuarioByQR(qrPropriedade);
+					var Propriedade = QRCodePropriedadeHelper.ReturnPropriedadeByQR(qrPropriedade);
+					var Usuario = QRCodePropriedadeHelper.ReturnUsuarioProdutorByQR(qrPropriedade);
+					var PropriedadeAtividade = QRCodePropriedadeHelper.ReturnPropriedadeAtividadeByQR(qrPropriedade);
+					var PropriedadeUsuario = QRCodePropriedadeHelper.ReturnPropriedadeUsuarioByQR(qrPropriedade);
 
 					//Verificar se propriedade existe!
 					if (serPropriedade.GetItemById(Propriedade.ROWID) == null)
@@ -134,13 +142,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Propriedade
 						if (PropriedadeUsuario != null)
 							serPropriedade.AddPropriedadeUsuario(PropriedadeUsuario);
 
-						global::SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.ToastMessage.SuccessAlert("Propriedade adicionada com Sucesso!");
+						ToastMessage.SuccessAlert("Propriedade adicionada com Sucesso!");
 
 						viewModel.SearchCommand.Execute(null);
 					}
 					else
 					{
-						global::SYSALIX.Garsarel.ATeG.Mobile.CustomComponents.ToastMessage.WarningAlert("Propriedade já cadastrada!");
+						ToastMessage.WarningAlert("Propriedade já cadastrada!");
 					}
 				}
 			}

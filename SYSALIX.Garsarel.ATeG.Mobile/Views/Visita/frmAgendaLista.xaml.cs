@@ -145,7 +145,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         private async void VerificaVersao()
         {
             // Update checks run only off iOS.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
                 return;
 
             // The flag is set before the store query, so a failed or cancelled check is not

@@ -28,22 +28,22 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
 
                 // An empty or null result means no permission is denied; otherwise the text lists
                 // the denied ones for the alert.
-                var permissoesNegadasLandscape = await AtegPermissions.GetPermissionsDenied();
+                var permissoesNegadas = await AtegPermissions.GetPermissionsDenied();
 
-                if (string.IsNullOrEmpty(permissoesNegadasLandscape))
+                if (string.IsNullOrEmpty(permissoesNegadas))
                     using (UserDialogs.Instance.Loading())
                     {
                         // The map page gets the property record rather than the visit, and
                         // _mapaAtualizado is subscribed so this page can react when the map
                         // reports a change.
-                        var passarRegistro = new frmMapa(RegistroPropriedade);
-                        passarRegistro.ItemAtualizado += _mapaAtualizado;
-                        await Navigation.PushAsync(passarRegistro);
+                        var frmTela = new frmMapa(RegistroPropriedade);
+                        frmTela.ItemAtualizado += _mapaAtualizado;
+                        await Navigation.PushAsync(frmTela);
                     }
                 else
                 {
                     await DisplayAlert("Permissão Negada",
-                        $"\nÉ necessário habilitar a(s) permisssão(ões):\n{permissoesNegadasLandscape}.", "OK");
+                        $"\nÉ necessário habilitar a(s) permisssão(ões):\n{permissoesNegadas}.", "OK");
                     // Only on iOS is the app's settings page opened after the alert, so the user
                     // can grant the permissions there.
                     if (Device.RuntimePlatform == Device.iOS)
@@ -95,11 +95,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
             {
                 using (UserDialogs.Instance.Loading())
                 {
-                    var passarRegistro = new frmVisitaCad(Registro);
+                    var frmTela = new frmVisitaCad(Registro);
                     // _visitaUpdated is subscribed before pushing the edit page, so a save made
                     // there reaches this page.
-                    passarRegistro.ListarPropriedade += _visitaUpdated;
-                    await Navigation.PushAsync(passarRegistro);
+                    frmTela.ListarPropriedade += _visitaUpdated;
+                    await Navigation.PushAsync(frmTela);
                 }
             }
             catch (Exception)

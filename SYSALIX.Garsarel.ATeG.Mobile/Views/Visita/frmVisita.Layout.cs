@@ -374,7 +374,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
             Grid.SetRow(stkPainel, linha);
             Grid.SetColumn(stkPainel, coluna);
 
-            painel.BackgroundColor = Color.FromHex("#4DB7AD");
+            painel.BackgroundColor = _enabledPainelColor;
             painel.HeightRequest = 100;
             painel.WidthRequest = 100;
 

@@ -46,7 +46,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         {
             if (Registro != null)
             {
-                this.lblData.Text = String.Format("{0}", this.Registro.DAT_VISITA.ToString("dd/MM/yyyy"));
+                this.lblData.Text = this.Registro.DAT_VISITA.ToString("dd/MM/yyyy");
             }
 
             // Registro is dereferenced here even though the block above checks it for null.
@@ -190,7 +190,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         private void _visitaUpdated(object sender, VISITA visita)
         {
             Registro = visita;
-            this.lblData.Text = String.Format("{0}", Registro.DAT_VISITA.ToString("dd/MM/yyyy"));
+            this.lblData.Text = Registro.DAT_VISITA.ToString("dd/MM/yyyy");
             this._verificaVisita();
         }
 
@@ -215,7 +215,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                             if (Settings.CheckInLiberacaoFoto)
                             {
                                 await DisplayAlert("Atenção!", "Não foi possível encontrar a sua localização!" + "\n\n" + "Tire uma foto do produtor com o QR-CODE para validar o CHECK-IN.", "OK");
-                                if(!(await _takePhotoCheck(1)))
+                                if(!(await _takePhotoCheck((int)EnumArquivoClassificacao.Checkin)))
                                 {
                                     await DisplayAlert("Ooops...", "Não foi possivel localizar a sua posição." + "\n\nTente novamente.", "OK");
                                     return;
@@ -280,7 +280,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                             if (Settings.CheckOutLiberacaoFoto)
                             {
                                 await DisplayAlert("Atenção!", "Não foi possível encontrar a sua localização!" + "\n\n" + "Tire uma foto do produtor com o QR-CODE para validar o CHECK-OUT.", "OK");
-                                if (!(await _takePhotoCheck(2)))
+                                if (!(await _takePhotoCheck((int)EnumArquivoClassificacao.Checkout)))
                                 {
                                     await DisplayAlert("Ooops...", "Não foi possivel localizar a sua posição." + "\n\nTente novamente.", "OK");
                                     return;
@@ -363,7 +363,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
             }
             catch(Exception)
             {
-                string _check = (_classificacao == 1 ? "CHECK-IN" : "CHECK-OUT");
+                string _check = (_classificacao == (int)EnumArquivoClassificacao.Checkin ? "CHECK-IN" : "CHECK-OUT");
                 throw new Exception("Falha no registro fotográfico do " + _check);
             }
         }
@@ -371,7 +371,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
         async Task AddRegistroFotografico(MediaFile _mediaFile, int _classificacao)
         {
             //Add imagem + legenda 
-            string _check = (_classificacao == 1 ? "CHECK-IN" : "CHECK-OUT");
+            string _check = (_classificacao == (int)EnumArquivoClassificacao.Checkin ? "CHECK-IN" : "CHECK-OUT");
             // The file name is the check name plus a 14-digit ddMMyyyyHHmmss stamp, so two photos
             // taken within the same second get the same name.
             string _strNomeArquivo = _check + "-" + Utils.DateTimeNow().ToString("ddMMyyyyHHmmss");
@@ -397,7 +397,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                 Typeface = sKTypeface,
                 TextSize = Convert.ToInt64(Device.GetNamedSize(NamedSize.Default, typeof(Label))),
                 IsAntialias = true,
-                Color = new SKColor(255, 255, 0, 255) //Amarelo
+                Color = SKColors.Yellow
             };
 
             // The baseline sits 2 pixels above the bottom edge and 2 pixels from the left, so the
@@ -426,7 +426,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
             #endregion
 
             //Save item local
-            ARQUIVO_VISITA objItem = new ARQUIVO_VISITA
+            ARQUIVO_VISITA novoArquivo = new ARQUIVO_VISITA
             {
                 DSC_LEGENDA = _check + " " + Utils.DateTimeNow().ToString("dd/MM/yyyy HH:mm"),
                 DSC_MIME_TYPE = "image/jpeg",
@@ -439,7 +439,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
             };
 
             GaleriaService objServiceGaleria = new GaleriaService();
-            await objServiceGaleria.AddItemAsync(objItem);
+            await objServiceGaleria.AddItemAsync(novoArquivo);
 
             //Remove imagem after save base64, and insert to BD
             File.Delete(_mediaFile.Path);
@@ -559,11 +559,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                     await this.DisplayAlert("Permissão Negada", "\nÉ necessário habilitar a(s) permisssão(ões):" + "\n" + _strPermissions + ".", "OK");
 
                     //Abrir os ajustes e navegar até as configurações do aplicativo
-                    var iOSVers = Device.RuntimePlatform == Device.iOS;
-
                     // Only iOS opens the app settings page. On other platforms the user just sees
                     // the alert.
-                    if (iOSVers)
+                    if (Device.RuntimePlatform == Device.iOS)
                         await Launcher.TryOpenAsync(new Uri("app-settings:"));
                 }
             }
@@ -609,9 +607,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.Visita
                     await this.DisplayAlert("Permissão Negada", "\nÉ necessário habilitar a(s) permisssão(ões):" + "\n" + _strPermissions + ".", "OK");
   
                    //Abrir os ajustes e navegar até as configurações do aplicativo
-                   var iOSVers = Device.RuntimePlatform == Device.iOS;
-
-                    if (iOSVers)
+                    if (Device.RuntimePlatform == Device.iOS)
                         await Launcher.TryOpenAsync(new Uri("app-settings:"));
                 }
             }

@@ -46,7 +46,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                         if (action)
                         {
                             var Frm_Propriedades = new frmListaPropriedades(null, true);
-                            Frm_Propriedades.ItemSelecionado += Frm_ListarTodos;
+                            Frm_Propriedades.ItemSelecionado += PropriedadeSelecionada;
                             await Navigation.PushAsync(Frm_Propriedades);
                         }
                         else
@@ -155,10 +155,10 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
 
             // This passes the property through the same path as a selection from the list, so both
             // input methods create the visit the same way.
-            Frm_ListarTodos(null, property);//USADO PARA PUXAR PROPRIEDADE PARA VISITA
+            PropriedadeSelecionada(null, property);//USADO PARA PUXAR PROPRIEDADE PARA VISITA
         }
 
-        private async void Frm_ListarTodos(object sender, PROPRIEDADE e)
+        private async void PropriedadeSelecionada(object sender, PROPRIEDADE e)
         {
             try
             {

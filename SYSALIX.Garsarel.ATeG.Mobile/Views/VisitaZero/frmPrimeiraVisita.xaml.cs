@@ -105,7 +105,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
             lblNomeProprietario.Text = RegistroPropriedade.DSC_NOME;
             lblNomePropriedade.Text = RegistroPropriedade.NM_IMOVEL;
             lblNomeAtividade.Text = RegistroPropriedade.NM_ATIVIDADE;
-            lblData.Text = string.Format("{0}", Registro.DAT_VISITA.ToString("dd/MM/yyyy"));
+            lblData.Text = Registro.DAT_VISITA.ToString("dd/MM/yyyy");
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
         private void _visitaUpdated(object sender, VISITA visita)
         {
             Registro = visita;
-            lblData.Text = string.Format("{0}", Registro.DAT_VISITA.ToString("dd/MM/yyyy"));
+            lblData.Text = Registro.DAT_VISITA.ToString("dd/MM/yyyy");
             _verificaDataFutura();
         }
 
@@ -181,11 +181,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                         if (Settings.CheckInLiberacaoFoto)
                         {
                             await DisplayAlert("Atenção!", "Não foi possível encontrar a sua localização!\n\nTire uma foto do produtor com o QR-CODE para validar o CHECK-IN.", "OK");
-                            var _retFoto = await _takePhotoCheck(1);
-
                             // A false result means the camera was closed without a photo, so the
                             // check-in is abandoned and nothing is saved.
-                            if (!_retFoto)
+                            if (!await _takePhotoCheck((int)EnumArquivoClassificacao.Checkin))
                             {
                                 await DisplayAlert("Ooops...", "Não foi possivel localizar a sua posição!\nVerifique se a Localização está ativada e tente novamente!", "OK");
                                 return;
@@ -262,9 +260,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                         if (Settings.CheckOutLiberacaoFoto)
                         {
                             await DisplayAlert("Atenção!", "Não foi possível encontrar a sua localização!\n\nTire uma foto do produtor com o QR-CODE para validar o CHECK-OUT.", "OK");
-                            var _retFoto = await _takePhotoCheck(2);
-
-                            if (!_retFoto)
+                            if (!await _takePhotoCheck((int)EnumArquivoClassificacao.Checkout))
                             {
                                 await DisplayAlert("Ooops...", "Não foi possivel localizar a sua posição!\nVerifique se a Localização está ativada e tente novamente!", "OK");
                                 return;
@@ -360,7 +356,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
             }
             catch (Exception)
             {
-                var tipo = (_classificacao == 1 ? "CHECK-IN" : "CHECK-OUT");
+                var tipo = (_classificacao == (int)EnumArquivoClassificacao.Checkin ? "CHECK-IN" : "CHECK-OUT");
                 throw new Exception("Falha no registro fotográfico do " + tipo);
             }
         }
@@ -371,7 +367,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
         /// </summary>
         private async Task AddRegistroFotografico(MediaFile _mediaFile, int _classificacao)
         {
-            var _ClassificaoTexto = (_classificacao == 1 ? "CHECK-IN" : "CHECK-OUT");
+            var _ClassificaoTexto = (_classificacao == (int)EnumArquivoClassificacao.Checkin ? "CHECK-IN" : "CHECK-OUT");
 
             // File name is the label plus a compact timestamp in the form CHECK-IN-ddMMyyyyHHmmss,
             // with no extension.
@@ -380,30 +376,30 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
             //==== PEGA FOTO E INCLUI MARCAÇÃO DAS IMAGENS
             float scale = 1; // Foto já é redimensionada em outro ponto da aplicação
 
-            var inputStream = SKBitmap.Decode(_mediaFile.Path);
+            var originalBitmap = SKBitmap.Decode(_mediaFile.Path);
             // With scale 1 the copy has the same size and pixel format as the decoded photo.
-            var Photo = new SKBitmap((int)Math.Round(inputStream.Width * scale), (int)Math.Round(inputStream.Height * scale), inputStream.ColorType, inputStream.AlphaType);
+            var Photo = new SKBitmap((int)Math.Round(originalBitmap.Width * scale), (int)Math.Round(originalBitmap.Height * scale), originalBitmap.ColorType, originalBitmap.AlphaType);
 
-            using (var surface = new SKCanvas(Photo))
+            using (var canvas = new SKCanvas(Photo))
             {
-                surface.SetMatrix(SKMatrix.MakeScale(scale, scale));
-                surface.DrawBitmap(inputStream, 0, 0);
+                canvas.SetMatrix(SKMatrix.MakeScale(scale, scale));
+                canvas.DrawBitmap(originalBitmap, 0, 0);
                 // The matrix is reset so the text is drawn at its real size and position, not
                 // scaled with the image.
-                surface.ResetMatrix();
-                var tp = SKTypeface.FromFamilyName("Arial");
+                canvas.ResetMatrix();
+                var typeface = SKTypeface.FromFamilyName("Arial");
                 SKPaint paint = new SKPaint
                 {
-                    Typeface = tp,
-                    TextSize = (float)Convert.ToInt64(Device.GetNamedSize(NamedSize.Default, typeof(Label))),
+                    Typeface = typeface,
+                    TextSize = Convert.ToInt64(Device.GetNamedSize(NamedSize.Default, typeof(Label))),
                     IsAntialias = true,
-                    Color = new SKColor(255, 255, 0, 255)
+                    Color = SKColors.Yellow
                 };
 
                 // The text baseline sits 2 pixels above the bottom edge and 2 pixels in from the
                 // left. For a 2048-pixel-tall photo, the baseline is at y = 2046.
-                surface.DrawText(_ClassificaoTexto + " " + Utils.DateTimeNow().ToString("dd/MM/yyyy HH:mm"), 2, (inputStream.Height * scale) - 2, paint);
-                surface.Flush();
+                canvas.DrawText(_ClassificaoTexto + " " + Utils.DateTimeNow().ToString("dd/MM/yyyy HH:mm"), 2, (originalBitmap.Height * scale) - 2, paint);
+                canvas.Flush();
 
                 var img = SkiaSharp.SKImage.FromBitmap(Photo);
                 // Only the Base64 string is needed after this point, so the native Skia objects
@@ -413,11 +409,11 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 string base64 = Convert.ToBase64String(data.ToArray());
                 data.Dispose();
                 img.Dispose();
-                surface.Dispose();
+                canvas.Dispose();
                 paint.Dispose();
-                tp.Dispose();
+                typeface.Dispose();
                 Photo.Dispose();
-                inputStream.Dispose();
+                originalBitmap.Dispose();
 
                 ARQUIVO_VISITA _newRegistroGaleria = new ARQUIVO_VISITA();
                 _newRegistroGaleria.DSC_LEGENDA = (_ClassificaoTexto + " " + Utils.DateTimeNow().ToString("dd/MM/yyyy HH:mm"));

@@ -79,12 +79,12 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
         /// </summary>
         private void CarregaDados()
         {
-            VISITA v_temp = null;
+            VISITA _visitaRetorno = null;
 
             try
             {
                 cboData.Date = this.Visita.DAT_VISITA.Date;
-                string TempTextReferencia = string.Empty;
+                string textoReferencia = string.Empty;
                 if (this.Visita.COD_PROPRIEDADE != null)
                 {
                     this.Propriedade = viewModel.getPropriedade(this.Visita.COD_PROPRIEDADE);
@@ -92,7 +92,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 }
 
                 if (this.Visita.DAT_REFERENCIA != null)
-                    TempTextReferencia = this.Visita.DAT_REFERENCIA.ToString("MM/yyyy");
+                    textoReferencia = this.Visita.DAT_REFERENCIA.ToString("MM/yyyy");
 
                 if (this.Visita.FLG_RETORNO == true)
                 {
@@ -100,34 +100,34 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
 
                     if (this.Referencia != null)
                     {
-                        TempTextReferencia += string.Format(" ({0})", this.Referencia.LABEL_VISITA.ToUpper());
+                        textoReferencia += string.Format(" ({0})", this.Referencia.LABEL_VISITA.ToUpper());
                         // A return visit cannot be dated before the visit it returns to.
                         cboData.MinimumDate = this.Referencia.DAT_VISITA.Value;
                     }
                 }
                 else
                 {
-                    v_temp = viewModel.verificaVisitaRetorno(this.Visita);
+                    _visitaRetorno = viewModel.verificaVisitaRetorno(this.Visita);
                     this.Referencia = new REFERENCIA_DTO
                     {
                         DAT_REFERENCIA = this.Visita.DAT_REFERENCIA
                     };
 
-                    if (v_temp != null)
+                    if (_visitaRetorno != null)
                     {
                         // When a return visit already hangs on this visit, this visit cannot be
                         // moved past the return's date, and its reference is shown locked with the
                         // return date.
-                        this.cboData.MaximumDate = v_temp.DAT_VISITA;
-                        this._painelReferencia(false, false, TempTextReferencia + string.Format(" (Retorno: {0})", v_temp.DAT_VISITA.ToString("dd/MM/yyyy")));
+                        this.cboData.MaximumDate = _visitaRetorno.DAT_VISITA;
+                        this._painelReferencia(false, false, textoReferencia + string.Format(" (Retorno: {0})", _visitaRetorno.DAT_VISITA.ToString("dd/MM/yyyy")));
                     }
                 }
 
                 // With no return visit attached, the reference button stays clickable and shows
                 // the saved month, for example "03/2024".
-                if (v_temp == null)
+                if (_visitaRetorno == null)
                 {
-                    _painelReferencia(clickable: true, text: TempTextReferencia);
+                    _painelReferencia(clickable: true, text: textoReferencia);
                 }
 
                 // Once checked in, the visit date is locked, and so is the reference unless it was
@@ -137,8 +137,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                     lblData.IsEnabled = false;
                     cboData.IsEnabled = false;
 
-                    if (v_temp == null)
-                        _painelReferencia(false, false, TempTextReferencia);
+                    if (_visitaRetorno == null)
+                        _painelReferencia(false, false, textoReferencia);
                 }
             }
             catch (Exception) { }
@@ -238,13 +238,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
             switch (cboOrdemDaVisita.SelectedItem as string)
             {
                 case ("1ª Visita"):
-                    return int.Parse("1");
+                    return 1;
                 case ("2ª Visita"):
-                    return int.Parse("2");
+                    return 2;
                 case ("3ª Visita"):
-                    return int.Parse("3");
+                    return 3;
                 case ("4ª Visita"):
-                    return int.Parse("4");
+                    return 4;
             }
 
             throw new Exception("Nenhuma ordem de visita selecionada!");
@@ -350,8 +350,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 return;
             }
 
-            var label = _referencia.LABEL;
-            _painelReferencia(true, true, label);
+            _painelReferencia(true, true, _referencia.LABEL);
         }
 
 
@@ -450,13 +449,13 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                     // A short delay lets the loading dialog show before the checks run.
                     await Task.Delay(100);
                     //VERIFICA SE ESTÁ COMPLETA
-                    int validaVisitaDia = await viewModel.GetQtdItemsToDate(cboData.Date);
+                    int qtdVisitasDia = await viewModel.GetQtdItemsToDate(cboData.Date);
 
                     // Only new visits or visits moved to another date are blocked at four or more
                     // per day; an edit that keeps its date passes even when that day is full. For
                     // a new visit this rests on the fresh VISITA's default DAT_VISITA differing
                     // from any picked date.
-                    if (validaVisitaDia >= 4 && this.Visita.DAT_VISITA.Date != cboData.Date.Date)
+                    if (qtdVisitasDia >= 4 && this.Visita.DAT_VISITA.Date != cboData.Date.Date)
                     {
                         throw new Exception("Limite de visitas atingido para esse dia!");
 

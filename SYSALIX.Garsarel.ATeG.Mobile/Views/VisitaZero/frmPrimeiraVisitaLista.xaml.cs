@@ -62,14 +62,14 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Views.VisitaZero
                 }
                 else
                 {
-                    VISITA_ZERO item2 = viewModel.getVisitaZero(item.ROWID);
+                    VISITA_ZERO visitaZero = viewModel.getVisitaZero(item.ROWID);
 
-                    if (item2 == null)
+                    if (visitaZero == null)
                         return;
 
                     using (UserDialogs.Instance.Loading())
                     {
-                        frmPrimeiraVisita frmTela = new frmPrimeiraVisita(item2);
+                        frmPrimeiraVisita frmTela = new frmPrimeiraVisita(visitaZero);
                         frmTela.ListarTodos += ListarTodos;
 
                         await Navigation.PushAsync(frmTela);
