@@ -14,9 +14,9 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Droid.Banco
         /// <param name="fileName"></param>
         public void Save(string fileName)
         {
-            // API 29 is the level where MediaStore RelativePath and IsPending exist; on older
+            // API 29 (Q) is the level where MediaStore RelativePath and IsPending exist; on older
             // versions nothing happens.
-            if ((int)Build.VERSION.SdkInt >= 29)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
             {
                 var values = new ContentValues();
                 values.Put(MediaStore.IMediaColumns.DisplayName, fileName);

@@ -154,6 +154,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Q = 29,
         R = 30,
     }
 
