@@ -8,7 +8,7 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Droid
     {
         SincronizacaoServiceBinder binder;
         /// <summary>
-        /// nvoca um serviço em segundo plano para a sincronização de dados 
+        /// Invoca um serviço em segundo plano para a sincronização de dados 
         /// </summary>
         /// <param name="intent"></param>
         /// <returns></returns>
