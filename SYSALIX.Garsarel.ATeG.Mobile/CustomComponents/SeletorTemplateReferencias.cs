@@ -23,8 +23,8 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.CustomComponents
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            // Every item must be REL_VISITA_RECOMENDACAO. Anything else makes relVisitaRecomendacao null, and
-            // the next line throws.
+            // Every item must be REL_VISITA_RECOMENDACAO. Anything else makes relVisitaRecomendacao
+            // null, and the next line throws.
             var relVisitaRecomendacao = item as REL_VISITA_RECOMENDACAO;
 
             // ABERTO and any unlisted situation both show the unchecked row.

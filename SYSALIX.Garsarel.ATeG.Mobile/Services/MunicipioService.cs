@@ -125,7 +125,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             }
 
             return await this.database._conexaoAsync.QueryAsync<MUNICIPIO>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
-
         }
     }
 }

@@ -103,7 +103,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
 
             return await this.database._conexaoAsync.QueryAsync<PROPRIEDADE>(sqlSelect + sqlWhere + sqlOrderBy, parametros.ToArray());
-
         }
 
         /// <summary>

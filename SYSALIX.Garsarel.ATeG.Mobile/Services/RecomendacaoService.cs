@@ -82,7 +82,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         public async Task<REL_VISITA_RECOMENDACAO> GetItemByIdAsync(Guid? ID = default(Guid?))
         {
             return await database._conexaoAsync.Table<REL_VISITA_RECOMENDACAO>().Where(a => a.ROWID == ID).FirstOrDefaultAsync();
-
         }
 
         /// <summary>
@@ -97,7 +96,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
                 "WHERE VR.DAT_EXCLUSAO IS NULL " +
                 "AND V.DAT_EXCLUSAO IS NULL " +
                 "AND V.COD_PROPRIEDADE = '{0}' ORDER BY V.DAT_VISITA DESC", ID))).ToList();
-
         }
         /// <summary>
         /// Counts in memory after loading every matching row rather than with COUNT.

@@ -47,7 +47,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             if(itemDb != null)
             {
                 database._conexao.Delete(itemDb);
-
             }
             return true;
         }

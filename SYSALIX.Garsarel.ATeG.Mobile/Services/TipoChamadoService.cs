@@ -71,7 +71,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
             }
 
             return result;
-
         }
 
         /// <summary>

@@ -381,7 +381,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
 
             return await database._conexaoAsync.QueryAsync<VW_VISITA>(
                 string.Concat(_query, _where, _ordenacao), _parametros.ToArray());
-
         }
         #endregion
     }

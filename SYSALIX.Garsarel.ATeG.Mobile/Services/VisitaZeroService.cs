@@ -132,7 +132,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.Services
         public async Task<int> ResultTotalItens()
         {
             return await database._conexaoAsync.Table<VISITA_ZERO>().CountAsync();
-
         }
         #endregion
     }

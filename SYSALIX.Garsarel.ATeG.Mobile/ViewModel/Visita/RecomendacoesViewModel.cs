@@ -34,7 +34,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
         private Global global = Global.Instance();
 
-
         public RecomendacoesViewModel()
         {
             serRecomendacao = new RecomendacaoService();

@@ -162,7 +162,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
                         .TakeWhile(a => a <= end)
                         .Select(a => new REFERENCIA_DTO { DAT_REFERENCIA = a })
                         .Where(w => referenciasComVisita.All(w1 => w1.DAT_REFERENCIA != w.DAT_REFERENCIA))
-
                         .OrderByDescending(o => o.DAT_REFERENCIA));
 
             }

@@ -51,7 +51,6 @@ namespace SYSALIX.Garsarel.ATeG.Mobile.ViewModel.Visita
 
         private Global global = Global.Instance();
 
-
         public VisitaViewModel(DateTime dateTime)
         {
             serVisita = new VisitaService();
